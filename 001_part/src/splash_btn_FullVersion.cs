@@ -42,9 +42,9 @@ public class splash_btn_FullVersion : MonoBehaviour
 		}
 		// A non-empty sponsor replaces the default URL. On scene 0 the collider is turned off so
 		// the button can't be clicked, and past offsetLevelNum the button is removed.
-		if (RuntimeServices.ToBool(Preload.sponsor))
+		if (RuntimeServices.ToBool(Game.sponsor))
 		{
-			object sponsor = Preload.sponsor;
+			object sponsor = Game.sponsor;
 			if (!(sponsor is string))
 			{
 				sponsor = RuntimeServices.Coerce(sponsor, typeof(string));
@@ -54,7 +54,7 @@ public class splash_btn_FullVersion : MonoBehaviour
 			{
 				gameObject.collider.enabled = false;
 			}
-			else if (Application.loadedLevel > Preload.offsetLevelNum)
+			else if (Application.loadedLevel > Game.offsetLevelNum)
 			{
 				UnityEngine.Object.Destroy(gameObject);
 			}
@@ -108,7 +108,7 @@ public class splash_btn_FullVersion : MonoBehaviour
 		audio.PlayOneShot(beep);
 		gameObject.renderer.material.mainTexture = btnTexture;
 		// For this sponsor the link opens in a new tab. All others replace the top window.
-		if (RuntimeServices.EqualityOperator(Preload.sponsor, "agame.com"))
+		if (RuntimeServices.EqualityOperator(Game.sponsor, "agame.com"))
 		{
 			Application.ExternalEval("window.open('http://" + EscapeForScript(parentSiteURL) + "', '_blank');");
 		}

@@ -66,7 +66,7 @@ public class splash_btn_NewGame : MonoBehaviour
 			}
 			yield return new WaitForSeconds(0.04f);
 		}
-		Application.LoadLevel(Preload.offsetLevelNum);
+		Application.LoadLevel(Game.offsetLevelNum);
 	}
 
 	public virtual void Main()

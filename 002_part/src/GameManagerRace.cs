@@ -239,7 +239,7 @@ public class GameManagerRace : Photon.MonoBehaviour
 				{
 					print ("__NEW startTime:"+g.startTimeRaceCountdown);
 					
-					PhotonNetwork.room.customProperties["startTime"]=g.startTimeRaceCountdown;
+					PhotonNetwork.room.customProperties["startTimeRaceCountdown"]=g.startTimeRaceCountdown;
 					PhotonNetwork.room.SetCustomProperties(PhotonNetwork.room.customProperties);				
 					
 					break;

@@ -176,7 +176,7 @@ public partial class Gun : MonoBehaviour {
 		
 		else {	
 		
-			if (!g.multiplayerMode) { // enemy
+			if (!Boo.Lang.Runtime.RuntimeServices.ToBool(g.multiplayerMode)) { // enemy
 				
 				///////////////////
 				// AUTOMATED AIM // MOTORWARS
@@ -265,7 +265,7 @@ public partial class Gun : MonoBehaviour {
 			
 			// Only the local player's shots are announced, with the player's car as the single
 			// list item.
-			if (g.multiplayerMode && car.isPlayer) {
+			if (Boo.Lang.Runtime.RuntimeServices.ToBool(g.multiplayerMode) && car.isPlayer) {
 				ArrayList theList = new ArrayList();
 				theList.Add(g.car);
 				g.car.SendMessage("showFire", theList);

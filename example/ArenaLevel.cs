@@ -53,7 +53,7 @@ public static class ArenaLevel
 		Box(rocket, new Vector3(0.3f, 0.3f, 1), false);
 		Rocket r = (Rocket)rocket.AddComponent(typeof(Rocket));
 		r.detonator = r.detonator_red = r.detonator_blue = Prefab(new GameObject("Detonator"));
-		r.smoketrail = r.smoketrailHot = r.smoketrailHot_red = r.smoketrailHot_blue = Prefab(new GameObject("Smoketrail"));
+		r.smoketrail = r.smoketrailHot = r.smoketrailHot_red = r.smoketrailHot_blue = Prefab(Shape("Smoketrail", null, Vector3.zero));
 		r.fx_splash = r.fx_splash2 = Prefab(new GameObject("Splash"));
 		EngineHost.RegisterResource("Rocket_" + Game.title, rocket);
 		EngineHost.RegisterResource("Rocket_" + Game.title.ToLower(), rocket);
@@ -71,7 +71,7 @@ public static class ArenaLevel
 		camObj.AddComponent(typeof(CarCam));
 		Transform cam = camObj.transform;
 		Text("clockTxt", cam);
-		Text("infoTxt", cam).gameObject.active = false;
+		Text("infoTxt", cam);
 		Text("txt_staticInfo", cam);
 		Text("txt_paused", cam).gameObject.active = false;
 		Text("txt_rank", cam);
@@ -135,7 +135,8 @@ public static class ArenaLevel
 		GameObject root = new GameObject("Car");
 		Rigidbody rb = (Rigidbody)root.AddComponent(typeof(Rigidbody));
 		rb.mass = 1500;
-		Box(root, new Vector3(2, 1, 4), false);
+		// The body collider is a child, so the Gun tagging the player's colliders leaves the car tagged "Player".
+		Box(Node("proxy", root.transform, Vector3.zero), new Vector3(2, 1, 4), false);
 		Transform tf = root.transform;
 
 		Node("gun", tf, new Vector3(0, 1, 0)).AddComponent(typeof(Gun));

@@ -5,6 +5,7 @@
 // screen's labels.
 using System;
 using System.Collections.Generic;
+using System.Threading;
 using UnityEngine;
 
 public static class Program
@@ -41,7 +42,7 @@ public static class Program
 				foreach (TextMesh t in (TextMesh[])UnityEngine.Object.FindObjectsOfType(typeof(TextMesh)))
 				{
 					if (t.gameObject.active && t.text != "" && (!shown.TryGetValue(t, out string old) || old != t.text))
-						Console.WriteLine("[{0,6:F2}s] {1}: {2}", Time.time, t.name, t.text.Replace("\n", " | "));
+						Console.WriteLine("[{0,6:F2}s] {1}: {2}", Time.time, t.transform.parent.name + "/" + t.name, t.text);
 					shown[t] = t.text;
 				}
 				if (game.mode == "resetBattle")
@@ -50,6 +51,8 @@ public static class Program
 					string screen = string.Join(" | ", EngineHost.ScreenTexts);
 					if (screen != results) Console.WriteLine("[{0,6:F2}s] results: {1}", Time.time, screen);
 					results = screen;
+					// The honour points' save is a real HTTP post: these frames leave its reply time to come.
+					Thread.Sleep(5);
 				}
 				else if (battleOver && game.mode == "battle" && game.clockTxt.text != "")
 				{

@@ -22,8 +22,8 @@ public class Float : MonoBehaviour
         if (Physics.Raycast(tf.position + new Vector3(0, 10, 0), Vector3.down, out hit, 20, mask))
         {
             float surfY = hit.point.y;
-            // Force is ten times the height above the hit point.
-            float diff = (tf.position.y - surfY) * 10;
+            // Force is ten times the distance to the hit point, toward it.
+            float diff = (surfY - tf.position.y) * 10;
             rb.AddForce(new Vector3(0, diff, 0));
             print(diff);
         }

@@ -37,7 +37,7 @@ namespace Boo.Lang.Runtime
 		public static object Coerce(object value, Type toType)
 		{
 			if (value == null || toType.IsInstanceOfType(value)) return value;
-			if (value is IConvertible && (toType.IsPrimitive || toType == typeof(string) || toType == typeof(decimal)))
+			if (value is IConvertible && (toType.IsPrimitive || toType == typeof(string)))
 				return Convert.ChangeType(value, toType);
 			return value;
 		}

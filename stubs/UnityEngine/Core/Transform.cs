@@ -12,7 +12,9 @@ namespace UnityEngine
 		internal Transform() { }
 
 		public Vector3 localPosition { get; set; }
-		public Quaternion localRotation { get; set; } = Quaternion.identity;
+		Quaternion local = Quaternion.identity;
+		// Set rotations are normalized, as the engine does with the components the scripts write.
+		public Quaternion localRotation { get => local; set => local = Quaternion.Normalized(value); }
 		public Vector3 localScale { get; set; } = Vector3.one;
 
 		// A new parent keeps the world pose.

@@ -22,7 +22,6 @@ namespace UnityEngine
 	public class GUISkin : Object
 	{
 		public GUIStyle label = new GUIStyle { name = "label" };
-		public GUIStyle button = new GUIStyle { name = "button", alignment = TextAnchor.MiddleCenter };
 		// The skin's own named styles, found by GetStyle.
 		public GUIStyle[] customStyles = new GUIStyle[0];
 
@@ -32,7 +31,6 @@ namespace UnityEngine
 				if (s != null && s.name == styleName)
 					return s;
 			if (styleName == label.name) return label;
-			if (styleName == button.name) return button;
 			Debug.LogError("Unable to find style '" + styleName + "' in skin '" + name + "'");
 			return new GUIStyle();
 		}
@@ -91,9 +89,9 @@ namespace UnityEngine
 	{
 		public static void BeginArea(Rect screenRect) { }
 		public static void EndArea() { }
-		public static void BeginVertical(params GUILayoutOption[] options) { }
+		public static void BeginVertical() { }
 		public static void EndVertical() { }
-		public static void BeginHorizontal(params GUILayoutOption[] options) { }
+		public static void BeginHorizontal() { }
 		public static void EndHorizontal() { }
 		public static void FlexibleSpace() { }
 		public static void Space(float pixels) { }

@@ -122,7 +122,7 @@ namespace UnityEngine
 			return Normalized(new Quaternion(wa * a.x + wb * b.x, wa * a.y + wb * b.y, wa * a.z + wb * b.z, wa * a.w + wb * b.w));
 		}
 
-		static Quaternion Normalized(Quaternion q)
+		internal static Quaternion Normalized(Quaternion q)
 		{
 			float n = (float)Math.Sqrt(q.x * q.x + q.y * q.y + q.z * q.z + q.w * q.w);
 			return n < 1e-12f ? identity : new Quaternion(q.x / n, q.y / n, q.z / n, q.w / n);

@@ -145,6 +145,6 @@ namespace UnityEngine
 	public class InteractiveCloth : Component
 	{
 		public bool isTeared;
-		public float tearFactor = 0.5f;
+		public float tearFactor;
 	}
 }

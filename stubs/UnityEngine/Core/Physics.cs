@@ -160,7 +160,6 @@ namespace UnityEngine
 	public struct ContactPoint
 	{
 		public Vector3 point, normal;
-		public Collider thisCollider, otherCollider;
 	}
 
 	// What the receiving side was hit by.
@@ -329,7 +328,7 @@ namespace UnityEngine
 			return new Collision
 			{
 				relativeVelocity = (selfBody ? selfBody.velocity : Vector3.zero) - (otherBody ? otherBody.velocity : Vector3.zero),
-				contacts = new[] { new ContactPoint { point = (lo + hi) * 0.5f, normal = normal, thisCollider = self, otherCollider = other } },
+				contacts = new[] { new ContactPoint { point = (lo + hi) * 0.5f, normal = normal } },
 				collider = other
 			};
 		}

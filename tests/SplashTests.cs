@@ -142,12 +142,17 @@ public class SplashTests
 	[Fact]
 	public void MuteButtonAndMKeyToggleSoundAndIconAndANewButtonShowsTheMute()
 	{
+		splash_btn_mute MuteButton()
+		{
+			splash_btn_mute b = Button<splash_btn_mute>();
+			b.btnTexture = Up;
+			b.btnTexture2 = Muted;
+			b.beep = Beep;
+			EngineHost.Frame(Support.Dt);
+			return b;
+		}
 		Support.Reset();
-		splash_btn_mute btn = Button<splash_btn_mute>();
-		btn.btnTexture = Up;
-		btn.btnTexture2 = Muted;
-		btn.beep = Beep;
-		EngineHost.Frame(Support.Dt);
+		splash_btn_mute btn = MuteButton();
 		Assert.Same(Up, Mat(btn).mainTexture);
 
 		Send(btn, "OnMouseUp");
@@ -162,11 +167,7 @@ public class SplashTests
 		Assert.True(AudioListener.pause);
 
 		Application.LoadLevel("MainMenu");
-		splash_btn_mute next = Button<splash_btn_mute>();
-		next.btnTexture = Up;
-		next.btnTexture2 = Muted;
-		next.beep = Beep;
-		EngineHost.Frame(Support.Dt);
+		splash_btn_mute next = MuteButton();
 		Assert.Same(Muted, Mat(next).mainTexture);
 		Send(next, "OnMouseUp");
 		Assert.False(AudioListener.pause);

@@ -153,13 +153,32 @@ public class NetworkTests : IDisposable
 	[Theory]
 	[InlineData("countdown", true)]
 	[InlineData("race", false)]
-	public void RaceJoiner_TakesTheRoomStartTime_LeavesOnceRaceHasBegun(string curMode, bool stays)
+	public void RaceJoiner_RunsTheRoomsCountdownUntilTheMastersStart_LeavesOnceRaceHasBegun(string curMode, bool stays)
 	{
-		Game g = Load(true, new Hashtable { { "levelName", "Forest" }, { "startTimeRaceCountdown", 2.5 }, { "curMode", curMode } }, "blue");
+		Game g = Load(true, new Hashtable { { "levelName", "Forest" }, { "startTimeRaceCountdown", 4.0 }, { "curMode", curMode } }, "blue");
 		Assert.Equal(stays, PhotonNetwork.room != null);
-		if (stays) Assert.Equal(2.5, g.startTimeRaceCountdown);
 		Assert.False(PhotonNetwork.isMasterClient);
 		Assert.Equal(stays ? "Forest" : "Splash", Application.loadedLevelName);
+		if (!stays) return;
+
+		Stoplight s = (Stoplight)Object.FindObjectOfType(typeof(Stoplight));
+		Assert.Equal("00:23", g.clockTxt.text);
+		Assert.Equal("countdown", g.mode);
+		Assert.True(Until(() => s.flagGirl.active, 0.2f));
+		Assert.InRange(g.curTimeLeft, 5.5, 6);
+		Assert.True(Until(() => s.lampRed.active, 0.2f));
+		Assert.InRange(g.curTimeLeft, 2.5, 3);
+		EngineHost.Run(30, 0.2f);
+		Assert.Equal("", g.clockTxt.text);
+		Assert.Equal("countdown", g.mode);
+
+		// The master's car, on which its netStartRace reaches this client.
+		GameManagerRace gm = (GameManagerRace)Object.FindObjectOfType(typeof(GameManagerRace));
+		GameObject master = PhotonNetwork.Instantiate(gm.playerPrefabs[0], Vector3.zero, Quaternion.identity, 0);
+		((PhotonView)master.GetComponent(typeof(PhotonView))).owner = PhotonNetwork.otherPlayers[0];
+		EngineHost.Frame(Support.Dt);
+		master.SendMessage("netStartRace");
+		Assert.True(Until(() => g.mode == "race", 0.2f));
 	}
 
 	[Theory]

@@ -211,6 +211,10 @@ public class GameManagerRace : Photon.MonoBehaviour
 				
 				LeaveRoom();
 			}
+			else
+			{
+				StartCoroutine(startRaceCountdown());
+			}
 		}
 		
 		

@@ -218,13 +218,15 @@ public class NetworkTests : IDisposable
 	public void Battle_CaptureScoresThenClockEndsWithResultsSavedAndNextRound()
 	{
 		Serve();
-		Game g = Load(false);
+		Game g = Support.Arena(90);
 		PlayerPrefs.SetString("nickname", "Ace");
 		Game.totalTime = 5;
-		Car p2 = Remote("Player2", new Hashtable { { "teamName", "red" }, { "killsWon", "2" }, { "flagsWon", "0" }, { "honorPoints", "100" } }, new Vector3(20, 0.6f, 0));
+		Car p2 = Remote("Player2", new Hashtable { { "teamName", "red" }, { "killsWon", "2" }, { "flagsWon", "0" }, { "honorPoints", "214" } }, new Vector3(20, 0.6f, 0));
 		Assert.Equal("blue", PhotonNetwork.player.customProperties["teamName"]);
 		Assert.Equal("red", p2.teamName);
 		Assert.Equal("00:04", g.clockTxt.text);
+		Assert.Contains("Player1\nLvl: 1\nK: 0   F: 0", EngineHost.ScreenTexts);
+		Assert.Contains("Player2\nLvl: 2\nK: 2   F: 0", EngineHost.ScreenTexts);
 
 		g.car.transform.position = g.flagRed.transform.position;
 		Assert.True(Until(() => g.flagRed.ownerCar == g.car, 0.05f, 10));
@@ -241,24 +243,43 @@ public class NetworkTests : IDisposable
 
 		Assert.True(Until(() => g.mode == "resetBattle", 0.1f, 60));
 		Assert.Equal("savePlayerData()  SAVED TO DB", SaveLine());
-		Assert.Equal(("Ace", 10), service.records["player1"]);
-		Assert.Equal(10, phpLogin.honorPoints);
+		Assert.Equal(("Ace", 100), service.records["player1"]);
+		Assert.Equal(100, phpLogin.honorPoints);
 		EngineHost.Frame(0.1f);
 		List<string> screen = EngineHost.ScreenTexts;
 		Assert.Contains("Team BLUE Wins! (x2 XP)", screen);
 		Assert.Contains("Next Round In: 10 seconds...", screen);
 		int i = Row(screen, "#1. Player1:");
-		Assert.Equal(new[] { "1", "0", "+5x2" }, screen.GetRange(i + 1, 3));
+		Assert.Equal(new[] { "1", "0", "+5x2", "100", "2" }, screen.GetRange(i + 1, 5));
 		i = Row(screen, "#2. Player2:");
-		Assert.Equal(new[] { "0", "2", "+2" }, screen.GetRange(i + 1, 3));
-		Assert.Equal("2", screen[i + 5]);
+		Assert.Equal(new[] { "0", "2", "+2", "216", "2" }, screen.GetRange(i + 1, 5));
 
 		Assert.True(Until(() => g.mode == "battle", 0.1f, 120));
 		EngineHost.Frame(0.1f);
 		Assert.Equal("00:04", g.clockTxt.text);
 		Assert.Equal(0, g.teamBlueFlags);
 		Assert.Equal("0", PhotonNetwork.player.customProperties["flagsWon"]);
-		Assert.Contains("Player2\nLvl: 2\nK: 2   F: 0", EngineHost.ScreenTexts);
+		Assert.Contains("Player1\nLvl: 2\nK: 0   F: 0", EngineHost.ScreenTexts);
+
+		// Round 2's rows start from the honour saved after round 1.
+		Assert.True(Until(() => g.mode == "resetBattle", 0.1f, 60));
+		EngineHost.Frame(0.1f);
+		Assert.Equal("100", EngineHost.ScreenTexts[Row(EngineHost.ScreenTexts, "#2. Player1:") + 4]);
+	}
+
+	[Fact]
+	public void AnotherClientsCapture_LeavesTheFlagOnItsBase()
+	{
+		Game g = Load(false);
+		Car p2 = Remote("Player2", new Hashtable { { "teamName", "red" } }, new Vector3(20, 0.6f, 0));
+		p2.SendMessage("netFlagGrab");
+		Assert.Equal(p2, g.flagBlue.ownerCar);
+		p2.SendMessage("netFlagWon");
+		EngineHost.Frame(Support.Dt);
+		Assert.Equal("flagCaptured", g.mode);
+		Assert.Equal((1, "red"), (g.teamRedFlags, g.winningTeam));
+		Assert.True(g.flagBlue.attachedToBase);
+		Assert.Equal(GameObject.Find("winTrans-blue").transform.position, g.flagBlue.transform.position);
 	}
 
 	[Theory]

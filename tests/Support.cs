@@ -23,10 +23,11 @@ static class Support
 		EngineHost.Levels = ArenaLevel.Levels;
 	}
 
-	// The arena level of the default title, hosted as the lobby would, after its first frames.
-	public static Game Arena()
+	// The arena level of the default title, hosted as the lobby would by a player with these honour points, after its first frames.
+	public static Game Arena(int honour = 0)
 	{
 		Reset();
+		phpLogin.honorPoints = honour;
 		EngineHost.LevelLoader = level => ArenaLevel.Build();
 		PhotonNetwork.Connect();
 		PhotonNetwork.playerName = "Player1";

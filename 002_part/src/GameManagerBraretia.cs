@@ -288,7 +288,7 @@ public class GameManagerBraretia : Photon.MonoBehaviour {
 			}
 			int totalResults = total;
 			if(p.customProperties["honorPoints"] != null) {
-				totalResults += ((int.Parse((string)p.customProperties["honorPoints"] )) + total);
+				totalResults += int.Parse((string)p.customProperties["honorPoints"] );
 			}
 			
 			int lvl = 0;

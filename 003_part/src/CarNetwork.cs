@@ -35,6 +35,10 @@ public class CarNetwork : Photon.MonoBehaviour
 		car.nameID = photonView.owner.ID + "000";
 		car.nickname = photonView.owner.name;
 		
+		if (photonView.owner.customProperties["honorPoints"] != null){
+			car.assignLevel(int.Parse((string)photonView.owner.customProperties["honorPoints"]));
+		}
+		
 		if (!photonView.isMine){
 			car.isNetEnemy = true;
 			car.isPlayer = false;
@@ -119,6 +123,7 @@ public class CarNetwork : Photon.MonoBehaviour
 			xp += xp;
 		}
 		phpLogin.honorPoints += xp;
+		car.assignLevel(phpLogin.honorPoints);
 		
 		if (gmBraretia) gmBraretia.StartCoroutine(gmBraretia.savePlayerData());
 		else if (gmRace) gmRace.StartCoroutine(gmRace.savePlayerData());
@@ -133,6 +138,7 @@ public class CarNetwork : Photon.MonoBehaviour
 		
 		if (gmBraretia) gmBraretia.resetMyProps();
 		else if (gmRace) gmRace.resetMyProps();
+		setMyCustomProp("honorPoints", "" + phpLogin.honorPoints);		//the next results start from it
 		
 		g.updateTeamStats();
 	}
@@ -172,6 +178,11 @@ public class CarNetwork : Photon.MonoBehaviour
 		g.winningTeam = car.teamName;
 		
 		g.updateTeamStats();
+		
+		if (car.flagAttached){		//another client's capture: its flag stands on its base here too
+			car.flagAttached.attachTo(GameObject.Find("BaseTeam-" + car.teamName));
+			car.flagAttached = null;
+		}
 		g.flagCaptured();
 		
 		if (photonView.isMine){

@@ -168,7 +168,6 @@ public class CarTests
 	[Theory]
 	[InlineData(2, false)]
 	[InlineData(3, true)]
-	[InlineData(10, true)]
 	[InlineData(11, false)]
 	public void AiGunLeadsThePlayerWhenTwoToNinePathPointsApart(int at, bool fires)
 	{

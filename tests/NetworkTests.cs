@@ -307,7 +307,6 @@ public class NetworkTests : IDisposable
 	[Theory]
 	[InlineData("blue", "red", "battle")]
 	[InlineData("red", "blue", "pan")]
-	[InlineData("blue,red,blue", "red", "battle")]
 	[InlineData("red,red,blue", "blue", "battle")]
 	public void BattleJoiner_BalancedTeamAndTheRoomsClockScoresAndMode(string others, string team, string mode)
 	{

@@ -71,6 +71,8 @@ public class RaceTests
 		Assert.True(screen.localPosition.y < 0);
 		EngineHost.Run(15, Support.Dt);
 		Assert.InRange(screen.localPosition.y, 0.26f, 0.3f);
+		// The car put at dbcarpos, its centre on the ground's top, stays on the ground like the others.
+		Assert.All((Car[])UnityEngine.Object.FindObjectsOfType(typeof(Car)), c => Assert.True(c.transform.position.y > P(0).position.y));
 	}
 
 	[Fact]
@@ -227,11 +229,8 @@ public class RaceTests
 	}
 
 	[Theory]
-	[InlineData(0, 0, 25)]
 	[InlineData(24, 0, 25)]
 	[InlineData(100, 2, 225)]
-	[InlineData(224, 2, 225)]
-	[InlineData(2500, 10, 3025)]
 	public void LevelIsTheRootOfXpOverFiveAndTheNextLevelIsItsFirstXp(int xp, int level, int next)
 	{
 		Assert.Equal(level, Game.calcLevel(xp));

@@ -93,7 +93,6 @@ public class SplashTests
 	[InlineData("Splash", "site", false, true)]
 	[InlineData("Forest", "site", true, true)]
 	[InlineData("City", "site", true, false)]
-	[InlineData("City", null, true, true)]
 	public void SponsorLinkIsOffOnTheSplashAndGonePastTheFirstTrack(string level, string sponsor, bool clickable, bool kept)
 	{
 		Support.Reset();

@@ -849,7 +849,7 @@ public class Car : MonoBehaviour
 		}
 		
 			foreach (Wheel w in wheels){
-				w?.tireGraphic.gameObject.active = @bool;
+				if (w != null) w.tireGraphic.gameObject.active = @bool;
 			}
 			
 	}

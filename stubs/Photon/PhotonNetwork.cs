@@ -11,7 +11,6 @@ public static class PhotonNetwork
 	static readonly List<string> callbacks = new List<string>();
 	static PhotonHandler handler;
 	static float connectedAt;
-	static int lastViewID;
 
 	public static bool connected { get; private set; }
 	public static PhotonPlayer player { get; private set; } = new PhotonPlayer("");
@@ -55,8 +54,8 @@ public static class PhotonNetwork
 		return p;
 	}
 
-	/// <summary>Host: another client leaves its room; the first one left is then the master.</summary>
-	public static void RemovePlayer(Room room, PhotonPlayer p)
+	// A player leaves its room; the first one left is then the master.
+	static void RemovePlayer(Room room, PhotonPlayer p)
 	{
 		room.players.Remove(p);
 		if (room.players.Count == 0) rooms.Remove(room);
@@ -72,7 +71,6 @@ public static class PhotonNetwork
 		handler = null;
 		room = null;
 		player = new PhotonPlayer("");
-		lastViewID = 0;
 	}
 
 	public static void CreateRoom(string roomName, bool isVisible, bool isOpen, int maxPlayers, Hashtable customRoomProperties, string[] propsToListInLobby)
@@ -118,13 +116,7 @@ public static class PhotonNetwork
 		PhotonView view = go.GetComponent(typeof(PhotonView)) as PhotonView;
 		if (view == null) view = (PhotonView)go.AddComponent(typeof(PhotonView));
 		view.owner = player;
-		view.viewID = NewViewID();
 		return go;
-	}
-
-	internal static int NewViewID()
-	{
-		return ++lastViewID;
 	}
 
 	static void Send(string callback)

@@ -2,7 +2,7 @@
 // and Photon.MonoBehaviour (a MonoBehaviour with its GameObject's photonView).
 using UnityEngine;
 
-public enum PhotonTargets { All, Others, MasterClient }
+public enum PhotonTargets { All, Others }
 
 public class RPC : System.Attribute
 {
@@ -10,20 +10,18 @@ public class RPC : System.Attribute
 
 public class PhotonView : Component
 {
-	public int viewID;
 	/// <summary>The player who instantiated it; null for a view that belongs to the level.</summary>
 	public PhotonPlayer owner;
 
 	/// <summary>Owned by the local player; a level's view is the master client's.</summary>
 	public bool isMine { get { return owner == null ? PhotonNetwork.isMasterClient : owner == PhotonNetwork.player; } }
 
-	/// <summary>All runs the method on this GameObject here, MasterClient runs it here on the master;
+	/// <summary>All runs the method on this GameObject here;
 	/// what must reach another client is recorded in PhotonNetwork.sentRPCs.</summary>
 	public void RPC(string methodName, PhotonTargets target, params object[] parameters)
 	{
-		bool master = PhotonNetwork.isMasterClient;
-		if (target != PhotonTargets.MasterClient || !master) PhotonNetwork.sentRPCs.Add(methodName);
-		if (target == PhotonTargets.Others || (target == PhotonTargets.MasterClient && !master)) return;
+		PhotonNetwork.sentRPCs.Add(methodName);
+		if (target == PhotonTargets.Others) return;
 
 		bool found = false;
 		foreach (UnityEngine.MonoBehaviour mb in gameObject.GetComponents(typeof(UnityEngine.MonoBehaviour)))
@@ -35,11 +33,7 @@ public class PhotonView : Component
 	internal static PhotonView Of(GameObject go)
 	{
 		PhotonView view = go.GetComponent(typeof(PhotonView)) as PhotonView;
-		if (view == null)
-		{
-			view = (PhotonView)go.AddComponent(typeof(PhotonView));
-			view.viewID = PhotonNetwork.NewViewID();
-		}
+		if (view == null) view = (PhotonView)go.AddComponent(typeof(PhotonView));
 		return view;
 	}
 }

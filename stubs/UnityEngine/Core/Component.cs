@@ -49,7 +49,6 @@ namespace UnityEngine
 		public Rigidbody rigidbody => gameObject.rigidbody;
 		public Light light => gameObject.light;
 		public ParticleEmitter particleEmitter => gameObject.particleEmitter;
-		public Camera camera => gameObject.camera;
 
 		// Calls the named method of this component's script class, whatever its access, with as many parameters
 		// as args (a one-argument message may also go to a method without parameters). An IEnumerator result

@@ -7,8 +7,6 @@ namespace UnityEngine
 {
 	public enum PrimitiveType { Sphere }
 
-	public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
-
 	public class GameObject : Object
 	{
 		internal readonly List<Component> components = new List<Component>();
@@ -68,21 +66,19 @@ namespace UnityEngine
 		public Rigidbody rigidbody => (Rigidbody)GetComponent(typeof(Rigidbody));
 		public Light light => (Light)GetComponent(typeof(Light));
 		public ParticleEmitter particleEmitter => (ParticleEmitter)GetComponent(typeof(ParticleEmitter));
-		public Camera camera => (Camera)GetComponent(typeof(Camera));
 
-		public void SendMessage(string methodName) => Send(methodName, new object[0], SendMessageOptions.RequireReceiver);
-		public void SendMessage(string methodName, object value) => Send(methodName, new[] { value }, SendMessageOptions.RequireReceiver);
-		public void SendMessage(string methodName, object value, SendMessageOptions options) => Send(methodName, new[] { value }, options);
+		public void SendMessage(string methodName) => Send(methodName, new object[0]);
+		public void SendMessage(string methodName, object value) => Send(methodName, new[] { value });
 
 		// Every script of an active object gets it; with none to take it, an error is logged.
-		internal void Send(string methodName, object[] args, SendMessageOptions options)
+		internal void Send(string methodName, object[] args)
 		{
 			bool found = false;
 			if (isActive)
 				foreach (Component c in components.ToArray())
 					if (c is MonoBehaviour && !c.destroyed)
 						found |= c.InvokeMessage(methodName, args);
-			if (!found && options == SendMessageOptions.RequireReceiver)
+			if (!found)
 				Debug.LogError("SendMessage " + methodName + " has no receiver!");
 		}
 

@@ -36,8 +36,6 @@ namespace UnityEngine
 			if ((object)obj != null) Engine.Destroy(obj, t);
 		}
 
-		public static Object Instantiate(Object original) => Clone(original, null, Quaternion.identity);
-
 		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) => Clone(original, position, rotation);
 
 		public static Object FindObjectOfType(Type type)

@@ -60,7 +60,7 @@ namespace UnityEngine
 
 	public class BoxCollider : Collider
 	{
-		public Vector3 center, size = Vector3.one;
+		public Vector3 size = Vector3.one;
 
 		// The world-aligned box around the turned and scaled box.
 		public override Bounds bounds
@@ -71,7 +71,7 @@ namespace UnityEngine
 				for (int i = 0; i < 8; i++)
 				{
 					Vector3 corner = new Vector3((i & 1) == 0 ? -0.5f : 0.5f, (i & 2) == 0 ? -0.5f : 0.5f, (i & 4) == 0 ? -0.5f : 0.5f);
-					Vector3 p = transform.TransformPoint(center + Vector3.Scale(corner, size));
+					Vector3 p = transform.TransformPoint(Vector3.Scale(corner, size));
 					lo = Physics.Min(lo, p);
 					hi = Physics.Max(hi, p);
 				}
@@ -110,7 +110,6 @@ namespace UnityEngine
 	{
 		public Vector3 point, normal;
 		public float force;
-		public Collider collider;
 	}
 
 	// A ray down from the wheel's centre, suspension plus radius long, onto another body's collider.
@@ -132,7 +131,7 @@ namespace UnityEngine
 			if (!Physics.Cast(transform.position, -transform.up, reach, c => (own == null || c.attachedRigidbody != own) && !Physics.Ignored(this, c), out RaycastHit h))
 				return false;
 			float pushedIn = suspensionDistance > 0 ? (reach - h.distance) / suspensionDistance : 1;
-			hit = new WheelHit { point = h.point, normal = h.normal, force = suspensionSpring.spring * Math.Max(0, pushedIn), collider = h.collider };
+			hit = new WheelHit { point = h.point, normal = h.normal, force = suspensionSpring.spring * Math.Max(0, pushedIn) };
 			return true;
 		}
 	}
@@ -253,6 +252,8 @@ namespace UnityEngine
 		internal static void Step(float dt)
 		{
 			List<Collider> cols = Colliders();
+			// Where the colliders were before the bodies moved: a body whose centre was on or above a box's top lands on it.
+			List<Bounds> before = cols.ConvertAll(c => c.bounds);
 			Rigidbody[] bodies = new Rigidbody[cols.Count];
 			foreach (GameObject go in Engine.objects.ToArray())
 				if (go.isActive && !go.destroyed && go.rigidbody is Rigidbody rb) rb.Integrate(dt);
@@ -271,8 +272,8 @@ namespace UnityEngine
 					if (!ba.Intersects(bb)) continue;
 					if (!a.isTrigger && !b.isTrigger)
 					{
-						if (rb == null && ba.center.y > bb.max.y) Lift(lift, ra, bb.max.y - ba.min.y);
-						if (ra == null && bb.center.y > ba.max.y) Lift(lift, rb, ba.max.y - bb.min.y);
+						if (rb == null && before[i].center.y >= bb.max.y) Lift(lift, ra, bb.max.y - ba.min.y);
+						if (ra == null && before[j].center.y >= ba.max.y) Lift(lift, rb, ba.max.y - bb.min.y);
 					}
 					(int, int) key = Key(a, b);
 					now.Add(key);

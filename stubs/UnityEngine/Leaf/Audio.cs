@@ -11,17 +11,12 @@ namespace UnityEngine
 		public AudioClip clip;
 		public float volume = 1;
 		public bool loop;
-		public bool isPlaying;
 		// Every clip started by Play or PlayOneShot, in order.
 		public List<AudioClip> played = new List<AudioClip>();
 
-		public void Play()
-		{
-			played.Add(clip);
-			isPlaying = clip != null;
-		}
+		public void Play() => played.Add(clip);
 
-		public void Stop() => isPlaying = false;
+		public void Stop() { }
 
 		public void PlayOneShot(AudioClip clip) => played.Add(clip);
 		public void PlayOneShot(AudioClip clip, float volumeScale) => played.Add(clip);

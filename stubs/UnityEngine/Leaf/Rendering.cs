@@ -99,7 +99,7 @@ namespace UnityEngine
 
 	public class MeshFilter : Component
 	{
-		public Mesh sharedMesh;
+		Mesh sharedMesh;
 
 		public Mesh mesh
 		{
@@ -134,7 +134,6 @@ namespace UnityEngine
 	// Emit adds to particleCount; particles neither move nor expire.
 	public class ParticleEmitter : Component
 	{
-		public bool emit = true;
 		public float minSize = 0.1f, maxSize = 0.1f, minEnergy = 3, maxEnergy = 3, minEmission = 50, maxEmission = 50;
 		public Vector3 localVelocity, worldVelocity;
 		public int particleCount;

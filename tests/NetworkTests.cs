@@ -21,7 +21,8 @@ public class NetworkTests : IDisposable
 	public NetworkTests()
 	{
 		Console.SetOut(log);
-		phpLogin.URL_playerUpdate = "http://127.0.0.1:" + Port + "/playerUpdate";
+		// Nothing listens on the port after it, so a late save of a test without the service reaches no later test's.
+		phpLogin.URL_playerUpdate = "http://127.0.0.1:" + (Port + 1) + "/playerUpdate";
 	}
 
 	public void Dispose()
@@ -35,6 +36,7 @@ public class NetworkTests : IDisposable
 	{
 		service = new PlayerService.PlayerRecordService(Port);
 		service.Start();
+		phpLogin.URL_playerUpdate = "http://127.0.0.1:" + Port + "/playerUpdate";
 	}
 
 	// The arena level with a GameManagerRace in place of the GameManagerBraretia, and a stoplight.

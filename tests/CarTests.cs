@@ -202,6 +202,28 @@ public class CarTests
 	}
 
 	[Fact]
+	public void PlayersLockedRocketBurstsAsItStartsPassingTheEnemy()
+	{
+		Game g = Support.OfflineRace();
+		Car ai = Ai(g.car.tf.position + new Vector3(400, 0, 0), Quaternion.identity);
+		Run(1);
+		ai.enabled = false;
+		Rigidbody r = null;
+		g.StartCoroutine(InFrame(() =>
+		{
+			r = (Rigidbody)Object.Instantiate(((GameObject)Resources.Load("Rocket_" + Game.title)).GetComponent(typeof(Rigidbody)), ai.tf.position + new Vector3(0, 2, -11), Quaternion.identity);
+			r.useGravity = false;
+			Rocket rk = (Rocket)r.GetComponent(typeof(Rocket));
+			rk.StartCoroutine(rk.fire(g.car));
+			r.velocity = new Vector3(0, 0, 20);
+		}));
+		Run(60);
+		Transform burst = GameObject.Find("Detonator(Clone)").transform;
+		Assert.InRange(burst.position.z - ai.tf.position.z, 0, 3);
+		Assert.True(ai.health < 100);
+	}
+
+	[Fact]
 	public void ShowFireSendsAHarmlessRocketThatBurstsAtItsTarget()
 	{
 		Game g = Support.Arena();
@@ -243,6 +265,19 @@ public class CarTests
 		Run(10);
 		Assert.True(c.isActive && c.gun.gameObject.active && c.health == 100 && !BarShown(c));
 		Near(start, c.tf.position, 0.2f);
+	}
+
+	[Fact]
+	public void CarWithoutAHealthBarStillExplodesAtZeroHealth()
+	{
+		Support.OfflineRace();
+		GameObject prefab = ArenaLevel.CarPrefab();
+		prefab.transform.Find("HealthBar").name = "Sign";
+		Car c = (Car)Object.Instantiate(prefab.GetComponent(typeof(Car)), P(4).position + Vector3.up, P(4).rotation);
+		c.isPlayer = false;
+		Run(1);
+		c.addHealth(-100);
+		Assert.False(c.isActive);
 	}
 
 	[Fact]

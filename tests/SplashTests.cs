@@ -174,16 +174,14 @@ public class SplashTests
 	}
 
 	[Fact]
-	public void MKeyInALevelUnmutesFirstThenMutes()
+	public void MKeyInALevelMutesFirstThenUnmutes()
 	{
 		Support.Arena();
-		AudioListener.pause = true;
-		AudioListener.volume = 0;
-		Key(KeyCode.M);
-		Assert.False(AudioListener.pause);
-		Assert.Equal(1, AudioListener.volume);
 		Key(KeyCode.M);
 		Assert.True(AudioListener.pause);
 		Assert.Equal(0, AudioListener.volume);
+		Key(KeyCode.M);
+		Assert.False(AudioListener.pause);
+		Assert.Equal(1, AudioListener.volume);
 	}
 }

@@ -471,6 +471,7 @@ public class Car : MonoBehaviour
 	
 	public void showChildren(Transform obj, bool @bool){
 	
+	if (obj == null) return;
 	if (obj.renderer) obj.renderer.enabled = @bool;							//set visibility
 
 	for (var g = 0; g < obj.transform.GetChildCount(); g++){				//check for children of object
@@ -532,7 +533,8 @@ public class Car : MonoBehaviour
 	
 	public void initPos(){
 		
-		Transform newTrans = new GameObject().transform;		//create a new Empty Gameobject to place
+		GameObject empty = new GameObject();
+		Transform newTrans = empty.transform;		//create a new Empty Gameobject to place
 		
 		if (RuntimeServices.EqualityOperator(g.multiplayerMode, "arena")){				//using 'arena' as a way of knowing we are in base building/Black Ops mode
 			
@@ -559,6 +561,8 @@ public class Car : MonoBehaviour
 			transform.position = newTrans.position;
 			transform.rotation = newTrans.rotation;
 			
+			Destroy(empty);
+			if (startTrans) Destroy(startTrans.gameObject);
 			startTrans = dupTrans(tf);
 			
 			if (isPlayer == false){
@@ -747,7 +751,8 @@ public class Car : MonoBehaviour
 
 			if (health <= 0){				//check to see if we died from change
 				cShowHealth = 0;										//remove healthbar, if dead
-				showChildren(healthBar, false);
+				if (healthBar != null)
+					showChildren(healthBar, false);
 				explode();
 			}
 		}
@@ -1840,13 +1845,14 @@ TYPE SWITCH ********************************************************************
 		float diff = initialDragMultiplierX - dragMultiplier.x;
 		handbrakeTimer = 1;
 		
-		// Pressing the handbrake again ends the ease early.
+		// Pressing the handbrake again ends the ease early and leaves the new handbrake's drag.
 		while (dragMultiplier.x < initialDragMultiplierX && !handbrake){		//ease the drag back in
 			dragMultiplier.x += diff * (Time.deltaTime / seconds);
 			handbrakeTimer -= Time.deltaTime / seconds;
 			yield return null;
 		}
 		
+		if (handbrake) yield break;
 		dragMultiplier.x = initialDragMultiplierX;
 		handbrakeTimer = 0;
 	}
@@ -2139,8 +2145,8 @@ TYPE SWITCH ********************************************************************
 		
 		if (canSteer){
 			
-			// This flips the steer field itself, so the flipped value stays until the next input
-			// or AI pass writes steer again.
+			// The flip works on a copy, so the steer field keeps the input for the next step.
+			float steer = this.steer;
 			if ((relativeVelocity.z < 0 && throttle > 0) || (relativeVelocity.z > 0 && throttle < 0)){		//reverse steering when reversing
 				steer = -steer;
 			}
@@ -2395,7 +2401,7 @@ TYPE SWITCH ********************************************************************
 			// More than 300 units from the current point sends the car back to the track.
 			if (distCur > maxDistToTrack){			//too far off the track
 				resetToTrack();
-				return pathNum;
+				return pCurPathNum;
 			}
 			
 			if (distCur > distNext){

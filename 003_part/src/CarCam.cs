@@ -92,7 +92,9 @@ public class CarCam : MonoBehaviour
                 {
                     int n = 0;
                     Quaternion q = g.water.transform.rotation;
-                    q.z = n;
+                    Vector3 e = q.eulerAngles;
+                    e.z = n;
+                    q.eulerAngles = e;
                     g.water.transform.rotation = q;
                     isUnderwater = false;
                     RenderSettings.fogEndDistance = fogFar;

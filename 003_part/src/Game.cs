@@ -201,6 +201,8 @@ public class Game : UnityEngine.MonoBehaviour
         src_music.audio.volume = musicVol;
         src_music.loop = true;
         UnityEngine.Time.timeScale = 1;
+        // 1 means sound on and 0 muted, in step with AudioListener.pause.
+        muteLevel = UnityEngine.AudioListener.pause ? 0 : 1;
 
         unlockLevel = UnityEngine.PlayerPrefs.GetInt("unlockLevel");
         // The track number is the scene index minus offsetLevelNum. This assumes the first scenes
@@ -375,15 +377,15 @@ public class Game : UnityEngine.MonoBehaviour
 
                     int rx = UnityEngine.Random.Range(0, 360);
 
-                    UnityEngine.Quaternion q2 = ob.transform.rotation;
-                    q2.y = rx;
-                    ob.transform.rotation = q2;
+                    UnityEngine.Vector3 e2 = ob.transform.eulerAngles;
+                    e2.y = rx;
+                    ob.transform.eulerAngles = e2;
 
                     int rz = 90;
 
-                    UnityEngine.Quaternion q3 = ob.transform.rotation;
-                    q3.z = rz;
-                    ob.transform.rotation = q3;
+                    UnityEngine.Vector3 e3 = ob.transform.eulerAngles;
+                    e3.z = rz;
+                    ob.transform.eulerAngles = e3;
                 }
             }
 
@@ -761,8 +763,10 @@ public class Game : UnityEngine.MonoBehaviour
                 gameActive = true;
 
                 showChildren(speedometer, true);
-                showChildren(clockTxt.gameObject, true);
-                showChildren(txt_rank.gameObject, true);
+                if (clockTxt)
+                    showChildren(clockTxt.gameObject, true);
+                if (txt_rank)
+                    showChildren(txt_rank.gameObject, true);
 
                 if (cam.transform.Find("MGlogo"))
                     cam.transform.Find("MGlogo").gameObject.active = false;
@@ -949,8 +953,7 @@ public class Game : UnityEngine.MonoBehaviour
 
         if (UnityEngine.Input.GetKeyDown(UnityEngine.KeyCode.M))
         {
-            // muteLevel 0 is the starting value, so the first M press sets volume to 1 and
-            // unpauses audio. Audio is cut only on the second press, and the flag then alternates.
+            // Each press toggles: 0 (muted) unmutes, 1 (sound on) mutes.
             if (muteLevel == 0)
             {
                 muteLevel = 1;

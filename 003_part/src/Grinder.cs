@@ -13,7 +13,7 @@ public class Grinder : MonoBehaviour
     public void Start()
     { }
 
-    public void onTriggerEnter(Collider col)
+    public void OnTriggerEnter(Collider col)
     {
         print(col.gameObject);
     }

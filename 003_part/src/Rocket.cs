@@ -165,6 +165,7 @@ public class Rocket : MonoBehaviour
             curDist = (int)Vector3.Distance(tf.position, closestEnemy.tf.position);
             if (curDist > prevDist)
                 StartCoroutine(explode());
+            prevDist = curDist;
         }
         else
         {

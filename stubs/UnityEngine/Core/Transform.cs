@@ -13,8 +13,17 @@ namespace UnityEngine
 
 		public Vector3 localPosition { get; set; }
 		Quaternion local = Quaternion.identity;
-		// Set rotations are normalized, as the engine does with the components the scripts write.
-		public Quaternion localRotation { get => local; set => local = Quaternion.Normalized(value); }
+		// Set rotations are normalized, as the engine does with the components the scripts write; one that is zero
+		// but for float noise is no rotation, and the engine refuses it with an error.
+		public Quaternion localRotation
+		{
+			get => local;
+			set
+			{
+				if (value.x * value.x + value.y * value.y + value.z * value.z + value.w * value.w < 1e-6f) Debug.LogError("Quaternion To Matrix conversion failed because input Quaternion is invalid");
+				else local = Quaternion.Normalized(value);
+			}
+		}
 		public Vector3 localScale { get; set; } = Vector3.one;
 
 		// A new parent keeps the world pose.

@@ -1,4 +1,4 @@
-// Jobs 7, 9, 10, 13, 15 and 16: driving, weapons, health, the chase camera, hazards and props, skids and wakes.
+// Driving, weapons, health, the chase camera, hazards and props, skids and wakes.
 using System.Linq;
 using UnityEngine;
 using Xunit;

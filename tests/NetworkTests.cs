@@ -1,5 +1,5 @@
-// Jobs 11 (networked race), 12 (capture the flag) and 18 (saving player data) on the Photon and
-// player-record service stand-ins.
+// The networked race, capture the flag and saving player data on the Photon and player-record
+// service stand-ins.
 using System;
 using System.Collections;
 using System.Collections.Generic;

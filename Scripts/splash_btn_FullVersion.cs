@@ -44,12 +44,7 @@ public class splash_btn_FullVersion : MonoBehaviour
 		// the button can't be clicked, and past offsetLevelNum the button is removed.
 		if (RuntimeServices.ToBool(Game.sponsor))
 		{
-			object sponsor = Game.sponsor;
-			if (!(sponsor is string))
-			{
-				sponsor = RuntimeServices.Coerce(sponsor, typeof(string));
-			}
-			parentSiteURL = (string)sponsor;
+			parentSiteURL = (string)RuntimeServices.Coerce(Game.sponsor, typeof(string));
 			if (Application.loadedLevel == 0)
 			{
 				gameObject.collider.enabled = false;
@@ -88,15 +83,13 @@ public class splash_btn_FullVersion : MonoBehaviour
 			gameObject.renderer.material.mainTexture = btnTextureOV;
 			return;
 		}
-		Color color = new Color(0.9f, 0.9f, 0.9f);
-		gameObject.renderer.material.color = color;
+		gameObject.renderer.material.color = new Color(0.9f, 0.9f, 0.9f);
 	}
 
 	public virtual void OnMouseExit()
 	{
 		gameObject.renderer.material.mainTexture = btnTexture;
-		Color color = new Color(br, br, br);
-		gameObject.renderer.material.color = color;
+		gameObject.renderer.material.color = new Color(br, br, br);
 	}
 
 	public virtual void OnMouseUp()

@@ -56,15 +56,13 @@ public class splash_btn_back : MonoBehaviour
 			gameObject.renderer.material.mainTexture = btnTextureOV;
 			return;
 		}
-		Color color = new Color(1f, 1f, 1f);
-		gameObject.renderer.material.color = color;
+		gameObject.renderer.material.color = new Color(1f, 1f, 1f);
 	}
 
 	public virtual void OnMouseExit()
 	{
 		gameObject.renderer.material.mainTexture = btnTexture;
-		Color color = new Color(br, br, br);
-		gameObject.renderer.material.color = color;
+		gameObject.renderer.material.color = new Color(br, br, br);
 	}
 
 	public virtual void OnMouseUp()

@@ -50,8 +50,7 @@ public class splash_btn_mute : MonoBehaviour
 
 	public virtual void Start()
 	{
-		Color color = new Color(br, br, br);
-		gameObject.renderer.material.color = color;
+		gameObject.renderer.material.color = new Color(br, br, br);
 	}
 
 	public virtual void OnMouseEnter()
@@ -60,14 +59,12 @@ public class splash_btn_mute : MonoBehaviour
 		{
 			audio.PlayOneShot(soundhover);
 		}
-		Color color = new Color(1f, 1f, 1f);
-		gameObject.renderer.material.color = color;
+		gameObject.renderer.material.color = new Color(1f, 1f, 1f);
 	}
 
 	public virtual void OnMouseExit()
 	{
-		Color color = new Color(br, br, br);
-		gameObject.renderer.material.color = color;
+		gameObject.renderer.material.color = new Color(br, br, br);
 	}
 
 	public virtual void OnMouseUp()

@@ -234,7 +234,7 @@ public class GameManagerBraretia : Photon.MonoBehaviour {
 			
 			float fTime = (float)g.curTimeLeft;
 			float nSecond = Mathf.Floor(fTime);
-			float nMin = (float)nSecond/60f;
+			float nMin = nSecond/60f;
 			nSecond = nSecond % 60;
 			string minTxt = Mathf.FloorToInt(nMin).ToString();
 			string secTxt = Mathf.FloorToInt(nSecond).ToString();
@@ -265,7 +265,7 @@ public class GameManagerBraretia : Photon.MonoBehaviour {
 		foreach(PhotonPlayer p in sortedPlayerList) {
 			int kills = 0;
 			int flags = 0;
-			Car _getCar = g.getCarNamed(""+p.ID+"000");
+			Car playerCar = g.getCarNamed(""+p.ID+"000");
 			if(p.customProperties["killsWon"] != null) {
 				kills = int.Parse((string)p.customProperties["killsWon"]);
 			}
@@ -296,9 +296,9 @@ public class GameManagerBraretia : Photon.MonoBehaviour {
 				lvl = Game.calcLevel (totalResults);
 			}
 			
-			if(_getCar != null) {
-				if(!_getCar.isPlayer) {
-					_getCar.assignLevel(totalResults );
+			if(playerCar != null) {
+				if(!playerCar.isPlayer) {
+					playerCar.assignLevel(totalResults );
 				}
 			}
 			else {
@@ -315,7 +315,7 @@ public class GameManagerBraretia : Photon.MonoBehaviour {
 			sortedPlayerListResults[i]["total"] = ""+totalResults;
 			sortedPlayerListResults[i]["level"] = levelNum;
 			sortedPlayerListResults[i]["teamName"] = (string)p.customProperties["teamName"];
-			sortedPlayerListResults[i]["isPlayer"] = (_getCar == g.car);
+			sortedPlayerListResults[i]["isPlayer"] = (playerCar == g.car);
 			i++;
 		}
 		
@@ -509,17 +509,16 @@ public class GameManagerBraretia : Photon.MonoBehaviour {
 					}
 				}
 				
-				int pieceWidth = bgTextWidth ;
 					GUILayout.BeginVertical();
 					GUILayout.BeginHorizontal();
 					GUILayout.Space(60);
 					GUILayout.Label(nameValue,headerStyle,GUILayout.Width(180));
 					
-					GUILayout.Label(flagsValue,headerStyle,GUILayout.Width(pieceWidth));
-					GUILayout.Label(killsValue,headerStyle,GUILayout.Width(pieceWidth));
-					GUILayout.Label(xpValue,headerStyle,GUILayout.Width(pieceWidth));
-					GUILayout.Label(totalValue,headerStyle,GUILayout.Width(pieceWidth));
-					GUILayout.Label(levelValue,headerStyle,GUILayout.Width(pieceWidth));
+					GUILayout.Label(flagsValue,headerStyle,GUILayout.Width(bgTextWidth));
+					GUILayout.Label(killsValue,headerStyle,GUILayout.Width(bgTextWidth));
+					GUILayout.Label(xpValue,headerStyle,GUILayout.Width(bgTextWidth));
+					GUILayout.Label(totalValue,headerStyle,GUILayout.Width(bgTextWidth));
+					GUILayout.Label(levelValue,headerStyle,GUILayout.Width(bgTextWidth));
 				GUILayout.EndHorizontal();
 				GUILayout.EndVertical();
 			}
@@ -565,11 +564,11 @@ public class GameManagerBraretia : Photon.MonoBehaviour {
 				{
 						if(string.Equals((string)player.customProperties["teamName"],"blue")) {
 						
-						Car _getCar = g.getCarNamed(""+player.ID+"000");
+						Car playerCar = g.getCarNamed(""+player.ID+"000");
 						
 						int lvl = 0;
-						if(_getCar != null) {
-							lvl = g.getCarNamed(""+player.ID+"000").curLevel;
+						if(playerCar != null) {
+							lvl = playerCar.curLevel;
 						}
 						
 						GUILayout.BeginHorizontal();
@@ -602,11 +601,11 @@ public class GameManagerBraretia : Photon.MonoBehaviour {
 			{
 				if(string.Equals((string)player.customProperties["teamName"],"red")) {
 					
-					Car _getCar = g.getCarNamed(""+player.ID+"000");
+					Car playerCar = g.getCarNamed(""+player.ID+"000");
 					
 					int lvl = 0;
-					if(_getCar != null) {
-						lvl = g.getCarNamed(""+player.ID+"000").curLevel;
+					if(playerCar != null) {
+						lvl = playerCar.curLevel;
 					}
 					
 					GUILayout.BeginHorizontal();

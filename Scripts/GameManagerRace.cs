@@ -424,8 +424,7 @@ public class GameManagerRace : Photon.MonoBehaviour
 			
 			if(GameObject.Find("StreamBundle"))
 			{
-			StreamBundle streamBu=GameObject.Find("StreamBundle").GetComponent<StreamBundle>();
-			streamBu.kill();
+			GameObject.Find("StreamBundle").GetComponent<StreamBundle>().kill();
 			}
 			
 		}
@@ -558,17 +557,17 @@ public class GameManagerRace : Photon.MonoBehaviour
 		
 		// Each row must hold string values for name, flags, kills, xp, total, level and teamName,
 		// and a bool for isPlayer, or the casts throw.
-		for(int player=0;player<sortedPlayerListResults.Length;player++)
+		for(int i=0;i<sortedPlayerListResults.Length;i++)
 		{
 			
-				string thePlayerNickname=(string)sortedPlayerListResults[player]["name"];
-				string theFlags=(string)sortedPlayerListResults[player]["flags"];
-				string theKillsTotal=(string)sortedPlayerListResults[player]["kills"];
-				string theXpTotal=(string)sortedPlayerListResults[player]["xp"];
-				string theAwardTotal=(string)sortedPlayerListResults[player]["total"];
-				string theLevel=(string)sortedPlayerListResults[player]["level"];
-				string theTeam=(string)sortedPlayerListResults[player]["teamName"];
-				bool isPlayer=(bool)sortedPlayerListResults[player]["isPlayer"];
+				string thePlayerNickname=(string)sortedPlayerListResults[i]["name"];
+				string theFlags=(string)sortedPlayerListResults[i]["flags"];
+				string theKillsTotal=(string)sortedPlayerListResults[i]["kills"];
+				string theXpTotal=(string)sortedPlayerListResults[i]["xp"];
+				string theAwardTotal=(string)sortedPlayerListResults[i]["total"];
+				string theLevel=(string)sortedPlayerListResults[i]["level"];
+				string theTeam=(string)sortedPlayerListResults[i]["teamName"];
+				bool isPlayer=(bool)sortedPlayerListResults[i]["isPlayer"];
 				
 			
 			GUI.skin.label.alignment=TextAnchor.UpperLeft;
@@ -582,7 +581,7 @@ public class GameManagerRace : Photon.MonoBehaviour
 				headerStyle2.normal.textColor=clr_brightBlue2;
 			}
 			
-			if((bool)isPlayer && cGUIframeTime>0.3)
+			if(isPlayer && cGUIframeTime>0.3)
 			{
 			headerStyle2.normal.textColor=Color.white;
 				
@@ -600,12 +599,12 @@ public class GameManagerRace : Photon.MonoBehaviour
 			GUILayout.BeginHorizontal();
 				
 				GUILayout.Space(60);
-				GUILayout.Label(thePlayerNickname, headerStyle2, new GUILayoutOption[]{GUILayout.Width(180)});
-				GUILayout.Label(theFlags, headerStyle2, new GUILayoutOption[]{GUILayout.Width(columnWidth)});
-				GUILayout.Label(theKillsTotal, headerStyle2, new GUILayoutOption[]{GUILayout.Width(columnWidth)});
-				GUILayout.Label(theXpTotal, headerStyle2, new GUILayoutOption[]{GUILayout.Width(columnWidth)});
-				GUILayout.Label(theAwardTotal, headerStyle2, new GUILayoutOption[]{GUILayout.Width(columnWidth)});
-				GUILayout.Label(theLevel, headerStyle2, new GUILayoutOption[]{GUILayout.Width(columnWidth)});
+				GUILayout.Label(thePlayerNickname, headerStyle2, GUILayout.Width(180));
+				GUILayout.Label(theFlags, headerStyle2, GUILayout.Width(columnWidth));
+				GUILayout.Label(theKillsTotal, headerStyle2, GUILayout.Width(columnWidth));
+				GUILayout.Label(theXpTotal, headerStyle2, GUILayout.Width(columnWidth));
+				GUILayout.Label(theAwardTotal, headerStyle2, GUILayout.Width(columnWidth));
+				GUILayout.Label(theLevel, headerStyle2, GUILayout.Width(columnWidth));
 
 			GUILayout.EndHorizontal();
 			GUILayout.EndVertical();
@@ -675,18 +674,18 @@ public class GameManagerRace : Photon.MonoBehaviour
 		
 		string playerText="";
 			
-		foreach (PhotonPlayer obj in PhotonNetwork.playerList)
+		foreach (PhotonPlayer player in PhotonNetwork.playerList)
 		{
-			if(System.String.Equals((string)obj.customProperties["teamName"],"blue"))
+			if(System.String.Equals((string)player.customProperties["teamName"],"blue"))
 			{
 			// A player's car name is the player ID followed by "000", so ID 3 gives "3000"; the
 			// level shows 0 when no car is found.
-			Car objCar=g.getCarNamed(obj.ID+"000");
+			Car playerCar=g.getCarNamed(player.ID+"000");
 			int curLevel=0;
 			
-			if(objCar!=null)
+			if(playerCar!=null)
 			{
-				curLevel=g.getCarNamed(obj.ID+"000").curLevel;
+				curLevel=playerCar.curLevel;
 			}
 			
 			GUILayout.BeginHorizontal();		
@@ -695,24 +694,24 @@ public class GameManagerRace : Photon.MonoBehaviour
 			
 			// A blue player holding the red flag gets the icon left of the name; the red column is
 			// right-aligned and puts its icon on the right.
-			if(flagRedCar && System.String.Equals(flagRedCar.nickname,obj.name))
+			if(flagRedCar && System.String.Equals(flagRedCar.nickname,player.name))
 			{
-				GUILayout.Label(flagIconRed, new GUILayoutOption[]{GUILayout.Width(24)});
+				GUILayout.Label(flagIconRed, GUILayout.Width(24));
 			}
 			
-			playerText=obj.name;
+			playerText=player.name;
 			
 			playerText+="\nLvl: "+curLevel;
 			
 			
 			// Kills and flags lines appear only after the player has set those properties.
-			if(obj.customProperties["killsWon"]!=null)
+			if(player.customProperties["killsWon"]!=null)
 			{
-				playerText+="\nK: "+(string)obj.customProperties["killsWon"];
+				playerText+="\nK: "+(string)player.customProperties["killsWon"];
 			}
-			if(obj.customProperties["flagsWon"]!=null)
+			if(player.customProperties["flagsWon"]!=null)
 			{
-				playerText+="   F: "+(string)obj.customProperties["flagsWon"];
+				playerText+="   F: "+(string)player.customProperties["flagsWon"];
 			}
 				
 				
@@ -733,40 +732,40 @@ public class GameManagerRace : Photon.MonoBehaviour
 		GUI.skin.label.normal.textColor=clr_brightRed;
         GUI.skin.label.alignment = TextAnchor.UpperRight;
 		
-		foreach (PhotonPlayer obj in PhotonNetwork.playerList)
+		foreach (PhotonPlayer player in PhotonNetwork.playerList)
 		{
-			if(String.Equals((string)obj.customProperties["teamName"],"red"))
+			if(String.Equals((string)player.customProperties["teamName"],"red"))
 			{			
-			Car objCar=g.getCarNamed(obj.ID+"000");
+			Car playerCar=g.getCarNamed(player.ID+"000");
 			int curLevel=0;
-			if(objCar!=null)
+			if(playerCar!=null)
 			{
-				curLevel=g.getCarNamed(obj.ID+"000").curLevel;
+				curLevel=playerCar.curLevel;
 			}
 			
 			
 
 			GUILayout.BeginHorizontal();
 			
-			playerText=obj.name;
+			playerText=player.name;
 			
 			playerText+="\nLvl: "+curLevel;
 
 			
-			if(obj.customProperties["killsWon"]!=null)
+			if(player.customProperties["killsWon"]!=null)
 			{
-				playerText+="\nK: "+(string)obj.customProperties["killsWon"];
+				playerText+="\nK: "+(string)player.customProperties["killsWon"];
 			}
-			if(obj.customProperties["flagsWon"]!=null)
+			if(player.customProperties["flagsWon"]!=null)
 			{
-				playerText+="   F: "+(string)obj.customProperties["flagsWon"];
+				playerText+="   F: "+(string)player.customProperties["flagsWon"];
 			}
 			
 				GUILayout.Label(playerText);
 			
-			if (flagBlueCar && String.Equals(flagBlueCar.nickname,obj.name))
+			if (flagBlueCar && String.Equals(flagBlueCar.nickname,player.name))
 			{
-				GUILayout.Label(flagIconBlue, new GUILayoutOption[]{GUILayout.Width(24)});
+				GUILayout.Label(flagIconBlue, GUILayout.Width(24));
 			}
 			
 			GUILayout.EndHorizontal();

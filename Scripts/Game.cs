@@ -144,8 +144,7 @@ public class Game : UnityEngine.MonoBehaviour
         if (inAuthoring && dbResetUnlockLevel)
             UnityEngine.PlayerPrefs.SetInt("unlockLevel", 1);
 
-        string b = title;
-        if (b == "MotorWars")
+        if (title == "MotorWars")
         {
             multiplayerMode = "arena";// "race" / "arena".
             speedometerVers = 2;
@@ -164,7 +163,7 @@ public class Game : UnityEngine.MonoBehaviour
                 levelNames.Add("Halloween");
             }
         }
-        else if (b == "OffroadRage2")
+        else if (title == "OffroadRage2")
         {
             multiplayerMode = "race";
             speedometerVers = 2;
@@ -172,7 +171,7 @@ public class Game : UnityEngine.MonoBehaviour
             levelNames = new System.Collections.ArrayList();
             levelNames.Add("Medieval");
         }
-        else if (b == "MotorSquad")
+        else if (title == "MotorSquad")
         {
             multiplayerMode = null;
             speedometerVers = 2;
@@ -270,20 +269,19 @@ public class Game : UnityEngine.MonoBehaviour
 
         // Give enemy cars a unique 'nameID'.
         int idnum = 0;
-        foreach (UnityEngine.MonoBehaviour e in getEnemies())
+        foreach (Car enemy in getEnemies())
         {
-            Car etank = (Car)e;
             if (enemiesEnabled == true)
             {
                 if (!RuntimeServices.ToBool(multiplayerMode))
                 {
                     idnum += 1;
-                    etank.setID(idnum);
+                    enemy.setID(idnum);
                 }
             }
             else
             {
-                UnityEngine.GameObject.Destroy(etank.gameObject);
+                UnityEngine.GameObject.Destroy(enemy.gameObject);
             }
         }
     }
@@ -346,18 +344,17 @@ public class Game : UnityEngine.MonoBehaviour
             // ------------------------------
             // spawn a track marker every x segments
             int i;
-            Point plx = null;
+            Point pathPoint = null;
             // One pair of markers is placed 40 units to the left and right of every third path
             // point.
             for (i = 0; i < (paths.points.length - 3); i += 3)
             {
-                plx = (Point)paths.points[i];
-                UnityEngine.GameObject mk = null;
-                mk = (UnityEngine.GameObject)UnityEngine.Object.Instantiate(trkMarker, plx.position, plx.rotation);
-                mk.transform.position = mk.transform.position + (mk.transform.right * 40);
+                pathPoint = (Point)paths.points[i];
+                UnityEngine.GameObject marker = (UnityEngine.GameObject)UnityEngine.Object.Instantiate(trkMarker, pathPoint.position, pathPoint.rotation);
+                marker.transform.position = marker.transform.position + (marker.transform.right * 40);
 
-                mk = (UnityEngine.GameObject)UnityEngine.Object.Instantiate(trkMarker, plx.position, plx.rotation);
-                mk.transform.position = mk.transform.position - (mk.transform.right * 40);
+                marker = (UnityEngine.GameObject)UnityEngine.Object.Instantiate(trkMarker, pathPoint.position, pathPoint.rotation);
+                marker.transform.position = marker.transform.position - (marker.transform.right * 40);
             }
 
             // ------------------------------
@@ -366,47 +363,38 @@ public class Game : UnityEngine.MonoBehaviour
             {
                 for (i = 0; i < (paths.points.length - 20); i += 20)
                 {
-                    plx = (Point)paths.points[i];
-                    UnityEngine.GameObject ob = (UnityEngine.GameObject)UnityEngine.Object.Instantiate(trkObstacle, plx.position, UnityEngine.Quaternion.identity);
+                    pathPoint = (Point)paths.points[i];
+                    UnityEngine.GameObject ob = (UnityEngine.GameObject)UnityEngine.Object.Instantiate(trkObstacle, pathPoint.position, UnityEngine.Quaternion.identity);
                     ob.transform.position = ob.transform.position + (ob.transform.right * ((UnityEngine.Random.value * 2) - 2));
-                    float oy = ob.transform.position.y + 1;
-                    UnityEngine.Vector3 t3;
-                    t3 = ob.transform.position;
-                    t3.y = oy;
-                    ob.transform.position = t3;
-
-                    int rx = UnityEngine.Random.Range(0, 360);
+                    UnityEngine.Vector3 obPos = ob.transform.position;
+                    obPos.y = obPos.y + 1;
+                    ob.transform.position = obPos;
 
                     UnityEngine.Vector3 e2 = ob.transform.eulerAngles;
-                    e2.y = rx;
+                    e2.y = UnityEngine.Random.Range(0, 360);
                     ob.transform.eulerAngles = e2;
 
-                    int rz = 90;
-
                     UnityEngine.Vector3 e3 = ob.transform.eulerAngles;
-                    e3.z = rz;
+                    e3.z = 90;
                     ob.transform.eulerAngles = e3;
                 }
             }
 
             // ----------------------------------
             // plant the banner and make it custom opions block hight...
-            float otxpos = finishBox.transform.position.y;
+            float finishBoxY = finishBox.transform.position.y;
             // The finish box moves to the last path point but keeps its original height. The
             // banner is placed 15 units below it.
             Point p = (Point)paths.points[paths.points.length - 1];
             finishBox.transform.position = p.position;
             finishBox.transform.rotation = p.rotation;
-            float tempZpos = otxpos;
-            UnityEngine.Vector3 t4;
-            t4 = finishBox.transform.position;
-            t4.y = tempZpos;
-            finishBox.transform.position = t4;
-            UnityEngine.GameObject lobobj = (UnityEngine.GameObject)UnityEngine.Object.Instantiate(banner, finishBox.transform.position, finishBox.transform.rotation);
-            UnityEngine.Vector3 t5;
-            t5 = lobobj.transform.position;
-            t5.y = ((lobobj.transform.position.y - 15));
-            lobobj.transform.position = t5;
+            UnityEngine.Vector3 finishPos = finishBox.transform.position;
+            finishPos.y = finishBoxY;
+            finishBox.transform.position = finishPos;
+            UnityEngine.GameObject bannerObj = (UnityEngine.GameObject)UnityEngine.Object.Instantiate(banner, finishBox.transform.position, finishBox.transform.rotation);
+            UnityEngine.Vector3 bannerPos = bannerObj.transform.position;
+            bannerPos.y = bannerPos.y - 15;
+            bannerObj.transform.position = bannerPos;
         }
 
         // ============================================ (end of) TRACK MARKERS =======================================
@@ -572,12 +560,11 @@ public class Game : UnityEngine.MonoBehaviour
                 //add clock
                 elapsedTime = UnityEngine.Time.time - startTime;
 
-                double diff = elapsedTime;
                 // The display is mm:ss:hh, where the last field is hundredths. For example, 75.37
                 // s gives ms 37, seconds 75, minutes 1.25, and after the remainder step the text
                 // reads "01:15:37".
-                float ms = UnityEngine.Mathf.Floor((float)(diff * 100)) % 100;
-                float seconds = UnityEngine.Mathf.Floor((float)diff);
+                float ms = UnityEngine.Mathf.Floor((float)(elapsedTime * 100)) % 100;
+                float seconds = UnityEngine.Mathf.Floor((float)elapsedTime);
                 // The minutes are floored when converted to text, and the remainder step below
                 // keeps the seconds field between 0 and 59.
                 float minutes = seconds / 60;
@@ -602,53 +589,50 @@ public class Game : UnityEngine.MonoBehaviour
         // Rank starts at 1 and gains one for each enemy ahead of the player. An enemy counts as
         // ahead if it has a higher lap, or the same lap and a higher path point, or the same lap
         // and point while sitting in front of the player's car (local z > 0).
-        int num = 1;
-        foreach (UnityEngine.MonoBehaviour e in getEnemies())
+        int rank = 1;
+        foreach (Car c in getEnemies())
         {
-            Car c = (Car)e;
             if (c == null)
             {
                 UnityEngine.MonoBehaviour.print("WARNING!!:  enemy is NULL!");
             }
             else if (c.pCurLap > car.pCurLap)
             {
-                num += 1;
+                rank += 1;
             }
             else if (c.pCurLap == car.pCurLap)
             {
                 if (c.pCurPathNum > car.pCurPathNum)
                 {
-                    num += 1;
+                    rank += 1;
                 }
                 else if (c.pCurPathNum == car.pCurPathNum)
                 {
                     UnityEngine.Vector3 res = car.transform.InverseTransformPoint(c.transform.position);
                     if (res.z > 0)
                     {
-                        num += 1;
+                        rank += 1;
                     }
                 }
             }
         }
 
-        int n = num;
-
-        if (n == 1)
+        if (rank == 1)
         {
             txt_rank.text = "1st";
         }
-        else if (n == 2)
+        else if (rank == 2)
         {
             txt_rank.text = "2nd";
         }
-        else if (n == 3)
+        else if (rank == 3)
         {
             txt_rank.text = "3rd";
         }
         else
         {
             // Ranks of 4 and above all take the "th" suffix.
-            txt_rank.text = RuntimeServices.op_Addition(n, "th");
+            txt_rank.text = RuntimeServices.op_Addition(rank, "th");
         }
     }
 
@@ -697,10 +681,8 @@ public class Game : UnityEngine.MonoBehaviour
         }
 
         // enemies
-        foreach (UnityEngine.MonoBehaviour e in getEnemies())
+        foreach (Car c in getEnemies())
         {
-            Car c = (Car)e;
-
             if (c.flagAttached)
             {
                 c.flagAttached.drop();
@@ -820,36 +802,34 @@ public class Game : UnityEngine.MonoBehaviour
                 showChildren(UnityEngine.Camera.main.transform.FindChild("StatsRedTeam").gameObject, true);
                 showChildren(UnityEngine.Camera.main.transform.FindChild("StatsBlueTeam").gameObject, true);
 
-                string a = String.Empty;
                 // Flags decide the winner first. Kills only break a tie in flags, and a tie in
                 // both leaves winningTeam null, which skips the fireworks.
                 if (teamRedFlags > teamBlueFlags)
                 {
                     winningTeam = "red";
-                    a = "Team RED Wins! (x2 XP)";
+                    resultsMsg = "Team RED Wins! (x2 XP)";
                 }
                 else if (teamBlueFlags > teamRedFlags)
                 {
                     winningTeam = "blue";
-                    a = "Team BLUE Wins! (x2 XP)";
+                    resultsMsg = "Team BLUE Wins! (x2 XP)";
                 }
                 else if (teamBlueKills > teamRedKills)
                 {
                     winningTeam = "blue";
-                    a = "BLUE Won most Kills! (x2 XP)";
+                    resultsMsg = "BLUE Won most Kills! (x2 XP)";
                 }
                 else if (teamRedKills > teamBlueKills)
                 {
                     winningTeam = "red";
-                    a = "RED Won most Kills! (x2 XP)";
+                    resultsMsg = "RED Won most Kills! (x2 XP)";
                 }
                 else
                 {
                     winningTeam = null;
-                    a = "It's a TIE!";
+                    resultsMsg = "It's a TIE!";
                 }
 
-                resultsMsg = a;
                 car.startFreezeMode();
                 if (cam.transform.Find("MGlogo"))
                     cam.transform.Find("MGlogo").gameObject.active = true;
@@ -978,11 +958,9 @@ public class Game : UnityEngine.MonoBehaviour
             // the speed depends on frame rate.
             if (!(screen_finish.transform.localPosition.y >= 0.26f))
             {
-                float yx = screen_finish.transform.localPosition.y + .04f;
-                UnityEngine.Vector3 y;
-                y = screen_finish.transform.localPosition;
-                y.y = yx;
-                screen_finish.transform.localPosition = y;
+                UnityEngine.Vector3 finishPos = screen_finish.transform.localPosition;
+                finishPos.y = finishPos.y + .04f;
+                screen_finish.transform.localPosition = finishPos;
 
                 if (screen_finish_completed)
                 {
@@ -990,11 +968,9 @@ public class Game : UnityEngine.MonoBehaviour
                     // y -1, and it stops at the same moment the finish screen stops.
                     if (!(screen_finish.transform.localPosition.y <= -1))
                     {
-                        float yf = screen_finish_completed.transform.localPosition.y + .2f;
-                        UnityEngine.Vector3 v;
-                        v = screen_finish_completed.transform.localPosition;
-                        v.y = yf;
-                        screen_finish_completed.transform.localPosition = v;
+                        UnityEngine.Vector3 completedPos = screen_finish_completed.transform.localPosition;
+                        completedPos.y = completedPos.y + .2f;
+                        screen_finish_completed.transform.localPosition = completedPos;
                     }
                 }
             }
@@ -1047,27 +1023,21 @@ public class Game : UnityEngine.MonoBehaviour
         Int32 len = gs.Length;
         while (j < len)
         {
-            float yx = gs[j].transform.localPosition.y + ySpacing;
-            UnityEngine.Vector3 v;
-            v = gs[j].transform.localPosition;
-            v.y = yx;
+            UnityEngine.Vector3 v = gs[j].transform.localPosition;
+            v.y = v.y + ySpacing;
             gs[j].transform.localPosition = v;
             j = j + 1;
         }
 
         UnityEngine.TextMesh informTxt = (UnityEngine.TextMesh)UnityEngine.Object.Instantiate(infoTxt, infoTxt.transform.position, infoTxt.transform.rotation);
-        float newY = informTxt.transform.localPosition.y - ySpacing;
-        UnityEngine.Vector3 _4;
-        _4 = informTxt.transform.localPosition;
-        _4.y = newY;
-        informTxt.transform.localPosition = _4;
+        UnityEngine.Vector3 informPos = informTxt.transform.localPosition;
+        informPos.y = informPos.y - ySpacing;
+        informTxt.transform.localPosition = informPos;
 
         informTxt.transform.parent = infoTxt.transform.parent;
         informTxt.gameObject.active = true;
-        int a = 100;
-        UnityEngine.Color c;
-        c = informTxt.renderer.material.color;
-        c.a = a;
+        UnityEngine.Color c = informTxt.renderer.material.color;
+        c.a = 100;
         informTxt.renderer.material.color = c;
         informTxt.transform.localScale = new UnityEngine.Vector3(.8f, .8f, .8f);
 
@@ -1086,11 +1056,9 @@ public class Game : UnityEngine.MonoBehaviour
         {
             if (!(informTxt.renderer.material.color.a <= 0))
             {
-                float f = (informTxt.renderer.material.color.a) * .9f;
-                UnityEngine.Color ispv;
-                ispv = informTxt.renderer.material.color;
-                ispv.a = f;
-                informTxt.renderer.material.color = ispv;
+                UnityEngine.Color fade = informTxt.renderer.material.color;
+                fade.a = fade.a * .9f;
+                informTxt.renderer.material.color = fade;
             }
 
             if (!(informTxt.transform.localScale.magnitude <= .1f))

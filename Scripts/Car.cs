@@ -452,15 +452,15 @@ public class Car : MonoBehaviour
 			
 		//Set Car Mesh Visibility
 	public void showChildren(GameObject obj, bool @bool){
-	for (var g = 0; g <obj.transform.GetChildCount(); g++){				//check for children of object
+	for (var i = 0; i <obj.transform.GetChildCount(); i++){				//check for children of object
 
-		Transform child= obj.transform.GetChild(g);
+		Transform child= obj.transform.GetChild(i);
 		
 		if (child.renderer) child.renderer.enabled = @bool;					//set visibility
 	
-		for (var h = 0; h< child.transform.GetChildCount(); h++){				//check for children of children
+		for (var j = 0; j< child.transform.GetChildCount(); j++){				//check for children of children
 
-			Transform child1 = child.transform.GetChild(h);
+			Transform child1 = child.transform.GetChild(j);
 
 			if (child1.renderer) child1.renderer.enabled = @bool;
 
@@ -474,15 +474,15 @@ public class Car : MonoBehaviour
 	if (obj == null) return;
 	if (obj.renderer) obj.renderer.enabled = @bool;							//set visibility
 
-	for (var g = 0; g < obj.transform.GetChildCount(); g++){				//check for children of object
+	for (var i = 0; i < obj.transform.GetChildCount(); i++){				//check for children of object
 
-		Transform child = obj.transform.GetChild(g);
+		Transform child = obj.transform.GetChild(i);
 		
 		if (child.renderer) child.renderer.enabled = @bool;					//set visibility
 		
-		for (var h = 0; h < child.transform.GetChildCount(); h++){				//check for children of children
+		for (var j = 0; j < child.transform.GetChildCount(); j++){				//check for children of children
 				
-			Transform child1 = child.transform.GetChild(h);
+			Transform child1 = child.transform.GetChild(j);
 				
 				if (child1.renderer) child1.renderer.enabled = @bool;
 				
@@ -550,9 +550,9 @@ public class Car : MonoBehaviour
 	
 		}else{
 			
-			Point lastP = (Game.paths.points[0] as Point);			//puts car down where the first checkpoint is located
-			newTrans.position = lastP.position;
-			newTrans.rotation = lastP.rotation;
+			Point firstP = (Game.paths.points[0] as Point);			//puts car down where the first checkpoint is located
+			newTrans.position = firstP.position;
+			newTrans.rotation = firstP.rotation;
 			
 		}
 		
@@ -567,9 +567,8 @@ public class Car : MonoBehaviour
 			
 			if (isPlayer == false){
 				// AIs start 999 units up and fall into place. The player is snapped to the track.
-				var vert = tf.position.y + 999;
 				var pos = tf.position;
-				pos.y = vert;
+				pos.y = pos.y + 999;
 				tf.position = pos;
 			}else{
 				
@@ -892,12 +891,12 @@ public class Car : MonoBehaviour
 			
 				if (respObj != prevRespawnObj){			//check to make sure we won't respawn @ previous respawn, as sometimes 2 or 3 in a row are close together
 				
-					var newRespPos = Vector3.Distance(tf.position, respObj.transform.position);		//figure out distance between where this conde thinks we are and this respawn object
+					var respDist = Vector3.Distance(tf.position, respObj.transform.position);		//figure out distance between where this conde thinks we are and this respawn object
 			
 					// A respawn is accepted only between 100 and 900 units away and only if it
 					// differs from the last one used. If none fits, the car falls back to the
 					// track.
-					if ( (newRespPos > 100)  &&  (newRespPos < 900)){								//if the distance is less than 100, don't respawn
+					if ( (respDist > 100)  &&  (respDist < 900)){								//if the distance is less than 100, don't respawn
 						
 						cStuckframes = 0;
 						tf.position = respObj.transform.position;
@@ -940,7 +939,7 @@ public class Car : MonoBehaviour
 		
 		if (type == "car"){
 					//This iteration figures out a safe respawn, if we are about to go underwater/off road
-				int ccc = 0;
+				int dryPoints = 0;
 				
 				// This walks further back until 11 points in a row have ground more than 1 unit
 				// above the water, so at most 999 steps, and never below point 1. It needs
@@ -961,13 +960,13 @@ public class Car : MonoBehaviour
 			
 						if (hit.point.y > g.water.transform.position.y + 1){ 	//look to see if we found dry land yet.
 			
-							ccc++;
+							dryPoints++;
 							
-							if (ccc>10){
+							if (dryPoints>10){
 								break;
 							}
 						}else{
-							ccc = 0;
+							dryPoints = 0;
 						}
 			
 					}
@@ -1014,7 +1013,6 @@ public class Car : MonoBehaviour
 
 		public  void Update(){
 			
-	    	float indic = 5f;
 	    	float angle = 0f;
 
 			if (g == null){				//no game object, no go
@@ -1144,12 +1142,12 @@ public class Car : MonoBehaviour
 
 					if (!RuntimeServices.ToBool(g.multiplayerMode)){			//black ops, disregard enemy AI
 						if (Game.paths.points.length != 0){
-				        	Point lastP = (Game.paths.points[pGoalPathNum] as Point);
-				        	Vector3 relativePos = tf.InverseTransformPoint(lastP.position);			//where is the current path point we are headed
+				        	Point goalP = (Game.paths.points[pGoalPathNum] as Point);
+				        	Vector3 relativePos = tf.InverseTransformPoint(goalP.position);			//where is the current path point we are headed
 				        	// Atan2 divided by pi puts the target's bearing in -1..1. A point 45°
 				        	// to the right gives 0.25, which becomes steer 1 at the default twitch
 				        	// of 4.
-				        	angle = (Mathf.Atan2(relativePos.x, relativePos.z) / 3.1415927f);		//find the angle of the current path point from our car
+				        	angle = (Mathf.Atan2(relativePos.x, relativePos.z) / Mathf.PI);		//find the angle of the current path point from our car
 				        	
 							steer = angle * enemySteerCoef;					// Twitch controls (low value = less responsive, High = twitchy, erratic
 							// Sharper bearings cut speed. With enemySpeedCoef 1 and angle 0.25,
@@ -1309,7 +1307,7 @@ public class Car : MonoBehaviour
 							
 							// The round speedometer always uses a depth of 5, whatever turboMeterZ
 							// was set to.
-							turboMeterZ = (int)indic;
+							turboMeterZ = 5;
 							
 							// Full juice puts the meter at 0 and an empty tank at turboMeterZ. The
 							// next step shifts it by -2.25, so the round meter spans -2.25 to
@@ -1319,10 +1317,8 @@ public class Car : MonoBehaviour
 							newTurboMZ.z = turboMeterPerZ;
 							turboMeter.transform.localPosition = newTurboMZ;
 							
-							var newMedPos = turboMeter.transform.localPosition.z - 2.25f;
-							
 							var newTurboMidZ = turboMeter.transform.localPosition;
-							newTurboMidZ.z = newMedPos;
+							newTurboMidZ.z = newTurboMidZ.z - 2.25f;
 							turboMeter.transform.localPosition = newTurboMidZ;
 							
 						}else{
@@ -1467,7 +1463,6 @@ public class Car : MonoBehaviour
 		
 		float angleDelta = 0;
 		var relativeVelocity = tf.InverseTransformDirection(rb.velocity);
-		string switch0;
 		
 		
 		if ((isUnderWater != 0) && (type != "boat")){		//force custom friction under water
@@ -1475,9 +1470,8 @@ public class Car : MonoBehaviour
 				// The car loses 20% per step overall, and y is cut further, to 0.56 of its
 				// previous value.
 				rb.velocity = rb.velocity * .8f;
-						var valQ = rb.velocity.y * .7f;
 						var velQ = rb.velocity;
-						velQ.y = valQ;
+						velQ.y = velQ.y * .7f;
 						rb.velocity = velQ;
 								rb.angularVelocity = rb.angularVelocity * .9f;
 		}
@@ -1497,9 +1491,8 @@ public class Car : MonoBehaviour
 	
 			rb.velocity = rb.velocity *.97f;			//slow 
 				
-			var valB= rb.velocity.y * (.96f);			//keep car from hitting the water at once
 			var velB = rb.velocity;
-			velB.y = valB;
+			velB.y = velB.y * (.96f);			//keep car from hitting the water at once
 			rb.velocity = velB;
 	
 		}else{
@@ -1507,20 +1500,18 @@ public class Car : MonoBehaviour
 			if (type == "boat"){
 			
 
-				var sound = false;
+				var playSplash = false;
 				// The splash fires only on the first step at water level while falling faster than
 				// 16 m/s.
 				if ((isOnWater == 1)  &&  (rb.velocity.y < -16)){
-					sound = true;
+					playSplash = true;
 				}
 				
-				if (sound == true){
+				if (playSplash == true){
 					snd.PlayOneShot(snd_Splash);
 					Instantiate(fx_splash, tf.position, Quaternion.identity);
 				}
-	         	Vector3 rAngVel;
-				
-	            rAngVel = rb.angularVelocity;
+	            Vector3 rAngVel = rb.angularVelocity;
 	            	// Boat yaw rate is set directly from steer, up to 2.5 rad/s, not steered
 	            	// through wheels.
 	            	rAngVel.y = (steer * 2.5f);
@@ -1535,9 +1526,8 @@ public class Car : MonoBehaviour
 							// × 10.
 							rb.AddForce (0, angleDelta  *  rb.mass * 100, 0);	//push down towards water
 					
-							var valQ = rb.velocity.y * .97f;
 							var velQ = rb.velocity;
-							velQ.y = valQ;
+							velQ.y = velQ.y * .97f;
 							rb.velocity = velQ;
 							
 				           rb.AddRelativeTorque (tf.forward.y * rb.mass  *  80 * (angleDelta+1), 0, 0);			//level if the boat is too extreme in pitch
@@ -1571,14 +1561,12 @@ public class Car : MonoBehaviour
 		if (g.mode == "countdown" || g.mode== "pan"){		//freeze cars for countdown sequence
 		        
 			 // Only x and z are zeroed, so cars still settle onto the ground during the countdown.
-			 var valX= 0;
 			 var velX = rb.velocity;
-				velX.x = valX;
+				velX.x = 0;
 				rb.velocity = velX;
 
-	       	var valZ= 0;
 	 	  	var velZ = rb.velocity;
-				velZ.z= valZ;
+				velZ.z= 0;
 				rb.velocity = velZ;
 			
 		   	
@@ -1592,8 +1580,7 @@ public class Car : MonoBehaviour
 TYPE SWITCH *************************************************************************************
 */
 		
-	        switch0 = type;
-			switch (switch0){
+			switch (type){
 				case "car":			//***** CAR  **********
 				
 					// pTotalWheelsOnGround is still last step's count here, because it is
@@ -1603,14 +1590,12 @@ TYPE SWITCH ********************************************************************
 						rb.AddRelativeTorque(tf.forward.y * rb.mass * pUprightSpringCoef, 0, -tf.right.y * rb.mass * pUprightSpringCoef);
 		        	
 						//slow down car in air
-						var xVal = rb.angularVelocity.x * (.98f);		//stay upright while we are flying
 						var xVel = rb.angularVelocity;
-							xVel.x = xVal;
+							xVel.x = xVel.x * (.98f);		//stay upright while we are flying
 							rb.angularVelocity = xVel;
 		
-						var zVal = rb.angularVelocity.z * (.98f);		//stay upright while we are flying
 						var zVel = rb.angularVelocity;
-							zVel.z = zVal;
+							zVel.z = zVel.z * (.98f);		//stay upright while we are flying
 							rb.angularVelocity = zVel;
 		            	
 					}
@@ -1684,8 +1669,7 @@ TYPE SWITCH ********************************************************************
 					canDrive = true;
 					canSteer = true;
 
-		var angvelX = rb.angularVelocity * (.9f);		//stay upright while we are flying
-	    rb.angularVelocity = angvelX;
+	    rb.angularVelocity = rb.angularVelocity * (.9f);		//stay upright while we are flying
 			            
 		
 		rb.velocity = rb.velocity * (airFrict);		
@@ -1700,9 +1684,7 @@ TYPE SWITCH ********************************************************************
 
 			int hoverForce = 2;
 		
-			Vector3 targetPoint = default(Vector3);
-
-           	targetPoint = Camera.main.ScreenPointToRay(aimLocation).GetPoint(1000) + new Vector3(0,80,0);
+           	Vector3 targetPoint = Camera.main.ScreenPointToRay(aimLocation).GetPoint(1000) + new Vector3(0,80,0);
 
 			Quaternion targetRotation = Quaternion.LookRotation (targetPoint - tf.position);
 			

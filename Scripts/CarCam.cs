@@ -45,7 +45,7 @@ public class CarCam : MonoBehaviour
     public virtual IEnumerator Start()
     {
         tf = transform;
-        g = (Game)UnityEngine.Object.FindObjectOfType((typeof(Game)));
+        g = (Game)UnityEngine.Object.FindObjectOfType(typeof(Game));
         int camPanNum = 0;
         while (g.mode == "pan")
         {
@@ -90,10 +90,9 @@ public class CarCam : MonoBehaviour
             {
                 if (tf.position.y > g.water.transform.position.y)
                 {
-                    int n = 0;
                     Quaternion q = g.water.transform.rotation;
                     Vector3 e = q.eulerAngles;
-                    e.z = n;
+                    e.z = 0;
                     q.eulerAngles = e;
                     g.water.transform.rotation = q;
                     isUnderwater = false;
@@ -131,9 +130,8 @@ public class CarCam : MonoBehaviour
             currSpeed = 2;
             transform.position = Vector3.Lerp(transform.position, desiredPosition, Time.deltaTime * currSpeed);
             transform.LookAt(tPos + Vector3.up * targetHeight);
-            int l = 0;
             Vector3 localEulerAngles = transform.localEulerAngles;
-            localEulerAngles.x = l;
+            localEulerAngles.x = 0;
             transform.localEulerAngles = localEulerAngles;
             return;
         }
@@ -148,9 +146,8 @@ public class CarCam : MonoBehaviour
                 if (cFinishDelay == 1 && !string.IsNullOrEmpty(g.winningTeam))
                 {
                     transform.position = GameObject.Find(RuntimeServices.op_Addition("BaseTeam-", g.winningTeam)).transform.position - GameObject.Find(RuntimeServices.op_Addition("BaseTeam-", g.winningTeam)).transform.right * 130;
-                    float h = transform.position.y + 30;
                     Vector3 position = transform.position;
-                    position.y = h;
+                    position.y = position.y + 30;
                     transform.position = position;
                     transform.LookAt(GameObject.Find(RuntimeServices.op_Addition("BaseTeam-", g.winningTeam)).transform.position);
                 }
@@ -159,18 +156,17 @@ public class CarCam : MonoBehaviour
                 // height.
                 if (cFinishDelay > 110 && !string.IsNullOrEmpty(g.winningTeam))
                 {
-                    Transform looser = null;
+                    Transform loserFlag = null;
                     if (g.winningTeam == "red")
-                        looser = GameObject.Find("flag-blue").transform;
+                        loserFlag = GameObject.Find("flag-blue").transform;
                     else
-                        looser = GameObject.Find("flag-red").transform;
+                        loserFlag = GameObject.Find("flag-red").transform;
                     currSpeed = 0.1f;
-                    float pos = looser.position.y;
                     Vector3 position2 = transform.position;
-                    position2.y = pos;
+                    position2.y = loserFlag.position.y;
                     transform.position = position2;
-                    transform.position = Vector3.Lerp(transform.position, looser.position, Time.deltaTime * currSpeed);
-                    transform.LookAt(looser.position);
+                    transform.position = Vector3.Lerp(transform.position, loserFlag.position, Time.deltaTime * currSpeed);
+                    transform.LookAt(loserFlag.position);
                 }
 
                 return;
@@ -182,9 +178,8 @@ public class CarCam : MonoBehaviour
                 if (!string.IsNullOrEmpty(g.winningTeam))
                 {
                     tf.position = GameObject.Find(RuntimeServices.op_Addition("BaseTeam-", g.winningTeam)).transform.position - GameObject.Find(RuntimeServices.op_Addition("BaseTeam-", g.winningTeam)).transform.right * 130;
-                    float o = tf.position.y + 30;
                     Vector3 position3 = tf.position;
-                    position3.y = o;
+                    position3.y = position3.y + 30;
                     tf.position = position3;
                     tf.LookAt(GameObject.Find(RuntimeServices.op_Addition("BaseTeam-", g.winningTeam)).transform.position);
                     return;
@@ -223,14 +218,12 @@ public class CarCam : MonoBehaviour
             if (Camera.main.fieldOfView > FOV)
                 Camera.main.fieldOfView = Camera.main.fieldOfView - 0.2f;
             // Scale x and y of the camera by FOV/60. For example, an FOV of 66 gives 1.1.
-            float r = Camera.main.fieldOfView / 60;
             Vector3 localScale = Camera.main.transform.localScale;
-            localScale.x = r;
+            localScale.x = Camera.main.fieldOfView / 60;
             Camera.main.transform.localScale = localScale;
-            float s = Camera.main.transform.localScale.x;
-            Vector3 localScale_1 = Camera.main.transform.localScale;
-            localScale_1.y = s;
-            Camera.main.transform.localScale = localScale_1;
+            localScale = Camera.main.transform.localScale;
+            localScale.y = localScale.x;
+            Camera.main.transform.localScale = localScale;
             desiredPosition = target.position - target.transform.forward * distance;
             desiredPosition.y = tPos.y;
             // On a mode change, snap straight to the chase spot instead of easing in from wherever

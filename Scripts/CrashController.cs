@@ -23,7 +23,7 @@ public class CrashController : MonoBehaviour
 
     public virtual void Main()
     {
-        soundController = (SoundController)transform.root.GetComponent((typeof(SoundController)));
-        car = (Car)transform.GetComponent((typeof(Car)));
+        soundController = (SoundController)transform.root.GetComponent(typeof(SoundController));
+        car = (Car)transform.GetComponent(typeof(Car));
     }
 }

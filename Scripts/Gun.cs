@@ -68,7 +68,7 @@ public partial class Gun : MonoBehaviour {
 		else {
 			// The player's own colliders are tagged so mouse-aim raycasts pass through the
 			// player's car instead of aiming at it.
-			foreach (Collider c in ((Transform)car.transform).GetComponentsInChildren(typeof(Collider))) {
+			foreach (Collider c in car.transform.GetComponentsInChildren(typeof(Collider))) {
 				c.tag = "ignoreAim";
 			}
 		}
@@ -112,9 +112,8 @@ public partial class Gun : MonoBehaviour {
 			
 		// create rocket	
 		Quaternion thisRot = Quaternion.LookRotation(aimPos-transform.position);
-		Rigidbody rocket = null;
 		// fire rocket
-		rocket = Instantiate((Resources.Load("Rocket_motorwars") as GameObject).GetComponent(typeof(Rigidbody)), transform.position + ray.direction*car.rb.velocity.magnitude*0.1f + new Vector3(0, 0.5f, 0), thisRot) as Rigidbody;			
+		Rigidbody rocket = Instantiate((Resources.Load("Rocket_motorwars") as GameObject).GetComponent(typeof(Rigidbody)), transform.position + ray.direction*car.rb.velocity.magnitude*0.1f + new Vector3(0, 0.5f, 0), thisRot) as Rigidbody;			
 		
 		GameObject rF = Instantiate(Resources.Load("BulletFire"), transform.position + ray.direction*4, thisRot) as GameObject;
 		rF.transform.parent = transform; // this way fire moves with the gun

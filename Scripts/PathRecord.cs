@@ -42,7 +42,7 @@ public class PathRecord : MonoBehaviour
         {
             string s = System.String.Empty;
             {
-                IEnumerator iterator = UnityRuntimeServices.GetEnumerator((points));
+                IEnumerator iterator = UnityRuntimeServices.GetEnumerator(points);
                 while (iterator.MoveNext())
                 {
                     Point p = (Point)iterator.Current;

@@ -11,7 +11,6 @@ public class Point
     public Quaternion rotation;
     public Point(Vector3 _pos, Quaternion _rot)
     {
-        position = Vector3.zero;
         position = _pos;
         rotation = _rot;
     }
@@ -28,7 +27,7 @@ public class Paths
     /// </summary>
     public Paths(int trackNum)
     {
-        g = (Game)UnityEngine.Object.FindObjectOfType((typeof(Game)));
+        g = (Game)UnityEngine.Object.FindObjectOfType(typeof(Game));
         Builtins.print(RuntimeServices.op_Addition("Paths.trackNum=", trackNum));
         switch (trackNum)
         {

@@ -77,7 +77,7 @@ public class Rocket : MonoBehaviour
             if (car.teamName == "blue")
             {
                 smoketrailHot = smoketrailHot_blue;
-                ((Light)gameObject.GetComponent(typeof(Light))).light.color = Color.blue;
+                light.color = Color.blue;
                 // sharedMaterial is shared by every user of that material, so this recolours all
                 // trails that use it, not just this rocket's.
                 smoketrailHot.renderer.sharedMaterial.color = Color.blue;
@@ -86,7 +86,7 @@ public class Rocket : MonoBehaviour
             else
             {
                 smoketrailHot = smoketrailHot_red;
-                ((Light)gameObject.GetComponent(typeof(Light))).light.color = Color.red;
+                light.color = Color.red;
                 smoketrailHot.renderer.sharedMaterial.color = Color.red;
                 detonator = detonator_red;
             }
@@ -174,7 +174,7 @@ public class Rocket : MonoBehaviour
 
             // The blast radius grows with distance from the player's car: e.g. a non-jet 1000
             // units away gives 6 + 1000 * 0.015 = 21, capped at 80.
-            curDistToPlayer = Vector3.Distance(tf.position, ((Car)g.car).tf.position); //Distance from rocket to player car
+            curDistToPlayer = Vector3.Distance(tf.position, g.car.tf.position); //Distance from rocket to player car
 
             // Only the player's rockets lock on to enemies; other rockets rely on collision, water
             // or the timer.
@@ -218,7 +218,7 @@ public class Rocket : MonoBehaviour
 
         snd.Stop(); //Rocket Launch, Loud
 
-        Instantiate(detonator, ((Rocket)GetComponent(typeof(Rocket))).transform.position, Quaternion.identity); //Boom
+        Instantiate(detonator, transform.position, Quaternion.identity); //Boom
         if (g.water)
         {
             // Splash effects play when the rocket is below one unit above the water surface.
@@ -242,8 +242,7 @@ public class Rocket : MonoBehaviour
             }
         }
 
-        object[] enemies;
-        enemies = new object[0];
+        object[] enemies = new object[0];
 
         if (g == null)
         {
@@ -262,7 +261,7 @@ public class Rocket : MonoBehaviour
         float dist, dmg;
         foreach (Car enemy in enemies)
         {
-            dist = Vector3.Distance(((Rigidbody)GetComponent(typeof(Rigidbody))).position, enemy.GetComponent<Rigidbody>().position);
+            dist = Vector3.Distance(rb.position, enemy.GetComponent<Rigidbody>().position);
             if (dist >= explodeDistThresh)
                 continue;
 
@@ -273,25 +272,25 @@ public class Rocket : MonoBehaviour
             // 0, and show rockets send nothing.
             if (Boo.Lang.Runtime.RuntimeServices.ToBool(g.multiplayerMode))
             {
-                dmg = -dmgMultiplayer * ((Car)enemy).armorCoef;
-                if (car.teamName == ((Car)enemy).teamName)
+                dmg = -dmgMultiplayer * enemy.armorCoef;
+                if (car.teamName == enemy.teamName)
                     dmg = 0;
                 if (!forShowOnly)
                 {
-                    ArrayList parametrs = new ArrayList();
-                    parametrs.Add(g.car);
-                    parametrs.Add((Car)enemy);
-                    parametrs.Add(dmg);
-                    car.SendMessage("doDamage", parametrs);
+                    ArrayList parameters = new ArrayList();
+                    parameters.Add(g.car);
+                    parameters.Add(enemy);
+                    parameters.Add(dmg);
+                    car.SendMessage("doDamage", parameters);
                 }
             }
             else
             {
                 // The player's car takes only a tenth of single-player rocket damage.
-                if (((Car)enemy).isPlayer)
-                    ((Car)enemy).addHealth(dmg * 0.1f);
+                if (enemy.isPlayer)
+                    enemy.addHealth(dmg * 0.1f);
                 else
-                    ((Car)enemy).addHealth(dmg);
+                    enemy.addHealth(dmg);
             }
 
             // Clamping the distance to half the radius bounds the knockback, which divides by dist
@@ -299,9 +298,9 @@ public class Rocket : MonoBehaviour
             if (dist < (explodeDistThresh / 2))
                 dist = (explodeDistThresh / 2);
 
-            imp = ((Car)enemy).GetComponent<Rigidbody>().position - ((Rigidbody)GetComponent(typeof(Rigidbody))).position + rb.velocity / dist
+            imp = enemy.GetComponent<Rigidbody>().position - rb.position + rb.velocity / dist
                 + new Vector3(0, forceMagUp / dist, 0);
-            ((Car)enemy).rb.AddForce((imp / dist) * (float)forceMag);
+            enemy.rb.AddForce((imp / dist) * forceMag);
         }
 
         if (renderer)
@@ -319,10 +318,10 @@ public class Rocket : MonoBehaviour
         // way.
         while (!alive)
         {
-            ((Light)gameObject.GetComponent(typeof(Light))).light.intensity *= 0.96f;
-            if (((Light)gameObject.GetComponent(typeof(Light))).light.intensity < 0.2f)
+            light.intensity *= 0.96f;
+            if (light.intensity < 0.2f)
             {
-                ((Light)gameObject.GetComponent(typeof(Light))).light.enabled = false;
+                light.enabled = false;
                 break;
             }
 
